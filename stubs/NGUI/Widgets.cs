@@ -1,0 +1,117 @@
+// Stand-in for the NGUI kit's widgets, buttons and inputs. They hold their values; nothing is drawn.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIRect : MonoBehaviour
+{
+    public virtual float alpha { get; set; } = 1f;
+}
+
+public class UIWidget : UIRect
+{
+    Color m_color = Color.white;
+
+    public int width { get; set; } = 100;
+    public int height { get; set; } = 100;
+    public int depth { get; set; }
+
+    public Color color
+    {
+        get { return m_color; }
+        set { m_color = value; }
+    }
+
+    public override float alpha
+    {
+        get { return m_color.a; }
+        set { m_color.a = value; }
+    }
+
+    public virtual void MakePixelPerfect()
+    {
+    }
+}
+
+public class UILabel : UIWidget
+{
+    public string text { get; set; } = "";
+}
+
+public class UIBasicSprite : UIWidget
+{
+    public float fillAmount { get; set; } = 1f;
+}
+
+public class UISprite : UIBasicSprite
+{
+    public string spriteName { get; set; } = "";
+}
+
+public class UITexture : UIBasicSprite
+{
+    public Texture mainTexture { get; set; }
+}
+
+public class UIButtonColor : MonoBehaviour
+{
+    public enum State
+    {
+        Normal,
+        Hover,
+        Pressed,
+        Disabled,
+    }
+
+    public Color defaultColor { get; set; } = Color.white;
+    public State state { get; set; } = State.Normal;
+
+    public virtual void SetState(State state, bool instant)
+    {
+        this.state = state;
+    }
+}
+
+public class UIButton : UIButtonColor
+{
+    public static UIButton current;
+    bool m_touchable = true;
+
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+    public string normalSprite { get; set; } = "";
+
+    /// <summary>Whether a touch reaches the button; switching it also shows the disabled state.</summary>
+    public bool isEnabled
+    {
+        get { return enabled && m_touchable; }
+        set
+        {
+            m_touchable = value;
+            SetState(value ? State.Normal : State.Disabled, true);
+        }
+    }
+
+    internal override Component CloneFor(GameObject owner)
+    {
+        UIButton copy = (UIButton)base.CloneFor(owner);
+        copy.onClick = new List<EventDelegate>(onClick);
+        return copy;
+    }
+}
+
+public class UIProgressBar : UIWidgetContainer
+{
+    public float value { get; set; }
+}
+
+public class UISlider : UIProgressBar
+{
+}
+
+public class UIWidgetContainer : MonoBehaviour
+{
+}
+
+public class UIInput : MonoBehaviour
+{
+    public string value { get; set; } = "";
+}
