@@ -12,5 +12,3 @@ namespace SolviRo { internal static class Marker { } }
 namespace Riddle { internal static class Marker { } }
 namespace CloudMoe { internal static class Marker { } }
 namespace ButtonUtils { internal static class Marker { } }
-namespace KiiCorp.Cloud.Storage { internal static class Marker { } }
-namespace UnityEngine.Purchasing { internal static class Marker { } }

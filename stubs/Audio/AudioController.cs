@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class AudioController
 {
-    public static readonly AudioController Instance = new AudioController();
+    public static AudioController Instance = new AudioController();
 
     /// <summary>Sound effects off.</summary>
     public bool DisableAudio { get; set; }

@@ -134,7 +134,7 @@ namespace BestHTTP
         {
             if (s_delegator == null)
             {
-                s_delegator = new GameObject("HTTP Update Delegator");
+                s_delegator = new GameObject("HTTP Update Delegator") { hideFlags = HideFlags.HideAndDontSave };
                 s_delegator.AddComponent<HTTPUpdateDelegator>();
             }
         }

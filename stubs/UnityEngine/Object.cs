@@ -15,6 +15,8 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
+        public HideFlags hideFlags { get; set; }
+
         public static implicit operator bool(Object o)
         {
             return !IsNull(o);
@@ -116,6 +118,15 @@ namespace UnityEngine
         {
             // There is one scene, and it is never unloaded.
         }
+    }
+
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        DontSave = 52,
+        HideAndDontSave = 61,
     }
 
     public sealed class GameObject : Object

@@ -125,7 +125,7 @@ namespace UnityPlayer
             StringBuilder sb = new StringBuilder();
             foreach (GameObject go in Scene.Roots.ToList())
             {
-                if (go.activeSelf && (root == null || go.name == root))
+                if (go.activeSelf && (root == null || go.name == root) && (go.hideFlags & HideFlags.HideInHierarchy) == 0)
                 {
                     Print(sb, go.transform, 0);
                 }
