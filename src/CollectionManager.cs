@@ -350,7 +350,7 @@ public class CollectionManager : BaseManager
     {
         if(isActive)
         {
-            MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>(),Map_Task.Collection);
+            MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>(),(int)Map_Task.Collection);
             GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("crushtime:crushtime_popup", null);
             UnityEngine.Analytics.AnalyticsEvent.Custom("crushtime:crushtime_popup", null);
         }

@@ -271,7 +271,7 @@ public class CookyHudManager : HudManager
                 PaymentManager.CoinsEvent = "FreeCoins";
                 PaymentManager.GetInstance().AddCoins(goldNum, true);
                 UINewItem.AppendGold(goldNum);
-                UINewItem.ShowItems();
+                UINewItem.ShowItems(null);
 
                 SetShowItem(true, false, false, false, false, false, false,false);
                 TDGAVirtualCurrency.OnReward(goldNum, "Ads");

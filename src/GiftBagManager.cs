@@ -22,6 +22,7 @@ public class GiftBagManager : BaseManager
         GameFail,   //游戏失败
         CloseUI,    //关闭拐点界面时
         Max,
+        Home,
     }
 
     public static GiftBagManager Instance;

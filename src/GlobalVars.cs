@@ -6,6 +6,43 @@ using UnityEngine;
 /// </summary>
 public static class GlobalVars
 {
+    /// <summary>The ad layer.</summary>
+    public static AdsManager Ads;
+
+    /// <summary>The object of the UI camera.</summary>
+    public static GameObject cameraUI;
+
+    public static TAppFlow CurAppFlow;
+    public static int CurStageNum;
+    public static StageData CurStageData;
+
+    public static bool UseMusic;
+    public static bool UseSFX;
+    public static bool IsLoading;
+    public static bool LockBackButton;
+    /// <summary>1 when the new area's text is due; see TipOrTargetState.</summary>
+    public static int NeedPlayArearTip;
+    /// <summary>1 once the player answered the rate-us prompt.</summary>
+    public static int HasComment;
+    public static bool HasNewVersion;
+    /// <summary>Whether this start is the first after an update.</summary>
+    public static bool VersionUp;
+    /// <summary>Days on which the player has played.</summary>
+    public static int PlayDays;
+    public static int ShowFullScreenADInterval;
+
+    /// <summary>The stage generation of the A/B test (a StageCreateType).</summary>
+    public static int ABTest;
+    public static EditStageLoadMode StageMode;
+    public static bool UseFTUE;
+    public static bool AutoJumpStage;
+
+    /// <summary>The server's clock.</summary>
+    public static DateTime ServerTime
+    {
+        get { throw new System.NotImplementedException(); }
+    }
+
     public static DateTime TimeNow
     {
         get { return DateTime.Now; }
@@ -14,5 +51,16 @@ public static class GlobalVars
     public static DateTime TimeUtcNow
     {
         get { return DateTime.UtcNow; }
+    }
+
+    /// <summary>Leaves the level or screen for the map.</summary>
+    public static void GotoMap()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public static void InvokeStarterStep(StarterStep step)
+    {
+        throw new System.NotImplementedException();
     }
 }

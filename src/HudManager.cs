@@ -1177,7 +1177,7 @@ public class HudManager
             // The landing point is moved 15 pixels to the right of the pet-point icon.
             petpointScreenPos.x = petpointScreenPos.x+15;
 
-            FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISingleSpriteOnUI, "AddPetPoint2", 
+            FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISingleSpriteOnUI, "AddPetPoint2", "", 
                                                     buttonScreenPos, petpointScreenPos, 1.0f, 0, null);
 
             

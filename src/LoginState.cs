@@ -12,4 +12,10 @@ public class LoginState : State
         base.OnEnter();
         Instance = this;
     }
+
+    /// <summary>Opens the list of challenges.</summary>
+    public void PopChallengeListUI()
+    {
+        throw new System.NotImplementedException();
+    }
 }

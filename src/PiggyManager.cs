@@ -704,7 +704,7 @@ public class PiggyManager : BaseManager
     {
         // Queues the push window on the map with priority argument 5, then marks the login push so
         // a later purchase is logged as login-sourced.
-        MapPopManager.SetPopWindowInMap<UIPiggyPush>(UIWindowManager.Singleton.GetUIWindow<UIPiggyPush>(), 5);
+        MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UIPiggyPush>(), 5);
         PushOnLogin = true;
     }
 }

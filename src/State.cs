@@ -52,6 +52,12 @@ public class State
         window.ShowWindow();
     }
 
+    /// <summary>Opens the store on the given tab as a pop-up.</summary>
+    public void PopUpStoreUI(UIStore.StoreTab tab, bool keepPrevious = false)
+    {
+        throw new System.NotImplementedException();
+    }
+
     /// <summary>The pop-up on top, or null.</summary>
     public UIWindow GetPopUpWindow()
     {

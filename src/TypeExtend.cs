@@ -12,6 +12,12 @@ public static class TypeExtend
         return int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
     }
 
+    /// <summary>An enum's number, a number as an int, or text read as above.</summary>
+    public static int ToInt(this object value)
+    {
+        return value is string ? ((string)value).ToInt() : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+    }
+
     public static long ToInt64(this string value)
     {
         long result;

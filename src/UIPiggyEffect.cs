@@ -119,7 +119,7 @@ public class UIPiggyEffect : UIWindow
 		
 		if(stageInfo != null)
 		{
-			if(LocalUser.Current.StageAvailableCount == GlobalVars.CurStageNum && LocalUser.Current.FinishedStageCount < GlobalVars.CurStageNum && GameLogic.Singleton.IsStageFinish() && GameLogic.Singleton.GetFailReason() == FailReason.NoHero)
+			if(LocalUser.Current.StageAvailableCount == GlobalVars.CurStageNum && LocalUser.Current.FinishedStageCount < GlobalVars.CurStageNum && GameLogic.Singleton.IsStageFinish() && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
 			{
 				GameState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIDevilRewards>());
 			}
@@ -168,11 +168,11 @@ public class UIPiggyEffect : UIWindow
 				// Fullness is re-checked for every star because each earlier star adds a coin, so
 				// the bank can fill partway through the loop.
 				if (PiggyManager.Instance.IsPiggyFull ()) {
-					FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i, startPos, endPos, 0, i * 0.4f, delegate {
+					FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISingleSpriteOnUI, "slot-star-star-big", "ItemToPiggy", startPos, endPos, 0, i * 0.4f, delegate {
 						CoinFullEffect ();
 					});
 				} else {
-					FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i, startPos, endPos, 0, i * 0.4f, delegate {
+					FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISingleSpriteOnUI, "slot-star-star-big", "ItemToPiggy", startPos, endPos, 0, i * 0.4f, delegate {
 						currStarCount ++;
 						// The label counts up per landed star, since currStarCount grows as each
 						// fly-in finishes rather than when it is queued.
@@ -231,7 +231,7 @@ public class UIPiggyEffect : UIWindow
 			Vector2 endPos = UIToolkits.GetUIObjectScreenPos (m_coinTo, CurCamera);
 			for (int i=0; i<stars; i++) {
 				startPos = UIToolkits.GetUIObjectScreenPos (starPos [i], CurCamera);
-				FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i, startPos, endPos, 0, i * 0.2f, delegate {
+				FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISingleSpriteOnUI, "slot-star-star-big", "ItemToPiggy", startPos, endPos, 0, i * 0.2f, delegate {
 					CoinFullEffect ();
 				});
 			}
@@ -257,7 +257,7 @@ public class UIPiggyEffect : UIWindow
 		// Random.Range with ints excludes the upper bound, so this picks FullTo1 through FullTo5.
 		int targetNum = Random.Range (1, 6);
 		Vector2 endPos = UIToolkits.GetUIObjectScreenPos (GetChildComponent<Transform> ("FullTo" + targetNum), CurCamera);
-		FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISIngleSprite, "slot-star-star-big", "PiggyCoinFull", "ScoreGetStar", startPos, endPos, 0.3f, 0, null);
+		FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISingleSpriteOnUI, "slot-star-star-big", "PiggyCoinFull", startPos, endPos, 0.3f, 0, null);
 	}
 
 	void PlayItemEffect (bool isFull)
@@ -284,7 +284,7 @@ public class UIPiggyEffect : UIWindow
 				// Picks one of ItemFrom1 to ItemFrom5 as the start point for each item.
 				int num = Random.Range (1, 6);
 				startPos = UIToolkits.GetUIObjectScreenPos (GetChildComponent<Transform> ("ItemFrom" + num), CurCamera);
-				FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISIngleSprite, pairs.Key.ToString (), "ItemToPiggy", "ScoreGetStar", startPos, endPos, 0, i * 0.2f, null);
+				FlyEffectManager.Singleton.AddFlyEffect (EffectSprite.UISingleSpriteOnUI, pairs.Key.ToString (), "ItemToPiggy", startPos, endPos, 0, i * 0.2f, null);
 			}
 		}
 	}

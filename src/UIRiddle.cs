@@ -1,3 +1,4 @@
+using UnityEngine;
 public class UIRiddle : UIWindow
 {
 	public override UIWindowManager.Anchor GetDefaultAnchor() { return UIWindowManager.Anchor.Top; }

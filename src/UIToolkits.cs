@@ -73,6 +73,12 @@ public static class UIToolkits
         return true;
     }
 
+    /// <summary>Makes callback the click of the object's own button.</summary>
+    public static void AddChildComponentMouseClick(GameObject go, EventDelegate.Callback callback)
+    {
+        EventDelegate.Set(go.GetComponent<UIButton>().onClick, callback);
+    }
+
     public static void SetActive(Component component, bool active)
     {
         if (component != null)
@@ -88,6 +94,12 @@ public static class UIToolkits
         {
             return Vector2.zero;
         }
-        return camera == null ? (Vector2)trans.position : (Vector2)camera.WorldToScreenPoint(trans.position);
+        return GetUIObjectScreenPos(trans.position, camera);
+    }
+
+    /// <summary>Where a world point shows on the screen through camera.</summary>
+    public static Vector2 GetUIObjectScreenPos(Vector3 position, Camera camera)
+    {
+        return camera == null ? (Vector2)position : (Vector2)camera.WorldToScreenPoint(position);
     }
 }

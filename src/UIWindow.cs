@@ -95,6 +95,12 @@ public class UIWindow
         OnHideEffectPlayOver();
     }
 
+    /// <summary>A copy of original, as Object.Instantiate makes it.</summary>
+    protected static T Instantiate<T>(T original) where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.Instantiate(original);
+    }
+
     public T GetChildComponent<T>(string name)
     {
         return UIToolkits.FindComponent<T>(mUIObject.transform, name);

@@ -79,6 +79,7 @@ public abstract class UITweener : MonoBehaviour
     public AnimationOrTween.Direction direction
     {
         get { return m_amountPerDelta < 0 ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; }
+        set { m_amountPerDelta = Math.Abs(m_amountPerDelta) * (value == AnimationOrTween.Direction.Reverse ? -1 : 1); }
     }
 
     public float tweenFactor

@@ -1,0 +1,7 @@
+/// <summary>
+/// A notice that the server sends to every player.
+/// </summary>
+public class CloudNotice
+{
+    public bool IsRead;
+}

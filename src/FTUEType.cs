@@ -1,0 +1,7 @@
+/// <summary>
+/// The kinds of tutorial step.
+/// </summary>
+public enum FTUEType
+{
+    FTUE_Board,
+}

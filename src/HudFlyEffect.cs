@@ -1,0 +1,9 @@
+/// <summary>
+/// The HUD counters that reward sprites fly to.
+/// </summary>
+public enum HudFlyEffect
+{
+    Gold,
+    Heart,
+    PetPoint,
+}

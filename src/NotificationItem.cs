@@ -1,0 +1,6 @@
+/// <summary>
+/// A local notification that the game has scheduled and shows on the map when it is due.
+/// </summary>
+public class NotificationItem
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The state of the store's start-up.
+/// </summary>
+public enum PayImplementState
+{
+    Initing,
+    InitSuccess,
+    InitFailue,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The steps of the starter guide.
+/// </summary>
+public enum StarterStep
+{
+    SawMap,
+}

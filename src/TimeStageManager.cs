@@ -1,0 +1,9 @@
+/// <summary>
+/// The timed stage event.
+/// </summary>
+public class TimeStageManager
+{
+    public static TimeStageManager Instance;
+
+    public bool Active;
+}

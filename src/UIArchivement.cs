@@ -1,0 +1,6 @@
+/// <summary>
+/// The achievements window.
+/// </summary>
+public class UIArchivement : UIWindow
+{
+}

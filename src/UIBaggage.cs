@@ -1,0 +1,6 @@
+/// <summary>
+/// The bag: the player's items and their counts.
+/// </summary>
+public class UIBaggage : UIWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The window that gives a finished challenge's reward.
+/// </summary>
+public class UIChallengeReward : UIWindow
+{
+}

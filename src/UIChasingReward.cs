@@ -1,0 +1,6 @@
+/// <summary>
+/// The window that gives the chasing event's reward.
+/// </summary>
+public class UIChasingReward : UIWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The collection event's window: the pieces collected and the reward tiers.
+/// </summary>
+public class UICollectionInfo : UIWindow
+{
+}

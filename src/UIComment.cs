@@ -1,0 +1,6 @@
+/// <summary>
+/// The rate-us pop-up.
+/// </summary>
+public class UIComment : UIWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The login pop-up that announces the Halloween festival.
+/// </summary>
+public class UIHalloweenPush : UIWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The help pages.
+/// </summary>
+public class UIHowToPlay : UIWindow
+{
+}

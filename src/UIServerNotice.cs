@@ -1,0 +1,6 @@
+/// <summary>
+/// The server's notices.
+/// </summary>
+public class UIServerNotice : UIWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The settings window.
+/// </summary>
+public class UISetting : UIWindow
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The developer's stage editor.
+/// </summary>
+public class UIStageEditor : UIWindow
+{
+}

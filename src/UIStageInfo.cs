@@ -1,0 +1,6 @@
+/// <summary>
+/// The pop-up with a stage's targets and the play button.
+/// </summary>
+public class UIStageInfo : UIWindow
+{
+}

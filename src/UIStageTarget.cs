@@ -1,0 +1,13 @@
+/// <summary>
+/// The banner shown at a level's start and end.
+/// </summary>
+public class UIStageTarget : UIWindow
+{
+    /// <summary>What the banner shows.</summary>
+    public enum TargetMode
+    {
+        GameFailed,
+    }
+
+    public TargetMode Mode { get; set; }
+}

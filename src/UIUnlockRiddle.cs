@@ -1,0 +1,6 @@
+/// <summary>
+/// The pop-up that announces a newly unlocked riddle stage.
+/// </summary>
+public class UIUnlockRiddle : UIWindow
+{
+}
