@@ -1,5 +1,9 @@
+using System.Linq;
+
 /// <summary>
-/// The achievements and their rewards.
+/// The achievements, rows "Archivement id stat target rewards" of "Config" (stat Stage: stages
+/// finished, Star: stars earned), and how many are reached and not yet rewarded (DB
+/// "ArchivementGot_" and the id is 1 once rewarded).
 /// </summary>
 public class ArchivementManager
 {
@@ -7,8 +11,16 @@ public class ArchivementManager
 
     public int CanGetRewardAchivementCount;
 
+    public ArchivementManager()
+    {
+        Instance = this;
+        RefreshArchivement();
+    }
+
     public void RefreshArchivement()
     {
-        throw new System.NotImplementedException();
+        CanGetRewardAchivementCount = new ConfigOperator().GetRows("Archivement")
+            .Count(r => (r[2] == "Star" ? LocalUser.Current.TotalStar : LocalUser.Current.FinishedStageCount) >= r[3].ToInt()
+                && DB.GetInt("ArchivementGot_" + r[1]) == 0);
     }
 }

@@ -1,14 +1,7 @@
 /// <summary>
 /// The base of the game's feature managers (gift bags, piggy bank, festivals, collection, chasing); Reload rebuilds a manager from its saved state.
 /// </summary>
-public class BaseManager
+public abstract class BaseManager
 {
-    public BaseManager()
-    {
-    }
-
-    public virtual void Reload()
-    {
-        throw new System.NotImplementedException();
-    }
+    public abstract void Reload();
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// The first-time tutorial: which step is running.
+/// The first-time tutorial: which step is running. Instance exists while a tutorial is set up.
 /// </summary>
 public class FtueManager
 {
@@ -7,8 +7,14 @@ public class FtueManager
 
     public FTUEItem CurrentFtue;
 
+    public FtueManager()
+    {
+        Instance = this;
+    }
+
+    /// <summary>Whether a tutorial step is running.</summary>
     public bool HasFtue()
     {
-        throw new System.NotImplementedException();
+        return CurrentFtue != null;
     }
 }

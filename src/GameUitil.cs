@@ -3,8 +3,9 @@
 /// </summary>
 public static class GameUitil
 {
+    /// <summary>The sprite of a collected colour's piece, for example "CollectRed" or "CollectRed_big".</summary>
     public static string CollectColorToIcon(TBlockColor color, bool big)
     {
-        throw new System.NotImplementedException();
+        return "Collect" + color + (big ? "_big" : "");
     }
 }

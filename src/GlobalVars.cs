@@ -37,10 +37,10 @@ public static class GlobalVars
     public static bool UseFTUE;
     public static bool AutoJumpStage;
 
-    /// <summary>The server's clock.</summary>
+    /// <summary>The server's clock: local time plus the saved offset DB "ServerTimeToLocalInterval" (seconds).</summary>
     public static DateTime ServerTime
     {
-        get { throw new System.NotImplementedException(); }
+        get { return TimeNow.AddSeconds(DB.GetInt("ServerTimeToLocalInterval")); }
     }
 
     public static DateTime TimeNow
@@ -53,14 +53,26 @@ public static class GlobalVars
         get { return DateTime.UtcNow; }
     }
 
-    /// <summary>Leaves the level or screen for the map.</summary>
+    /// <summary>Leaves the level or screen for the map: a new map state unless the map state runs.</summary>
     public static void GotoMap()
     {
-        throw new System.NotImplementedException();
+        CurAppFlow = TAppFlow.Map;
+        if (!(BaseApplication.BaseSingleton.mCurGameState is LoginState))
+        {
+            BaseApplication.BaseSingleton.ChangeState(new LoginState());
+        }
     }
 
+    /// <summary>Reports a step of the starter guide to analytics, once per player (DB "StarterStep" and the step).</summary>
     public static void InvokeStarterStep(StarterStep step)
     {
-        throw new System.NotImplementedException();
+        if (DB.GetInt("StarterStep" + step) == 0)
+        {
+            DB.SetInt("StarterStep" + step, 1);
+            if (GameEnviroment.Instance.EnableGA)
+            {
+                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("Starter:" + step);
+            }
+        }
     }
 }

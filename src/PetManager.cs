@@ -5,8 +5,14 @@ public class PetManager
 {
     public static PetManager Singleton;
 
+    public PetManager()
+    {
+        Singleton = this;
+    }
+
+    /// <summary>Adds (or, when negative, takes) pet points; they are saved in LocalUser.</summary>
     public void AddPetPoint(int points)
     {
-        throw new System.NotImplementedException();
+        LocalUser.Current.PetPoint += points;
     }
 }

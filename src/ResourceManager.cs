@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Loads the game's bundled resources by name.
 /// </summary>
@@ -5,9 +7,15 @@ public class ResourceManager
 {
     public static ResourceManager Singleton;
 
-    /// <summary>The text of a bundled text file.</summary>
+    public ResourceManager()
+    {
+        Singleton = this;
+    }
+
+    /// <summary>The text of a bundled text file; empty when there is none.</summary>
     public string LoadTextFile(string name)
     {
-        throw new System.NotImplementedException();
+        TextAsset asset = Resources.Load(name) as TextAsset;
+        return asset == null ? string.Empty : asset.text;
     }
 }

@@ -3,4 +3,11 @@
 /// </summary>
 public enum TBlockColor
 {
+    None,
+    Red,
+    Yellow,
+    Green,
+    Blue,
+    Purple,
+    Orange,
 }

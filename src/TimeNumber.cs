@@ -1,12 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// A label that shows a count-down in seconds as a clock.
+/// Shows a count-down in seconds as h:mm:ss in the UILabel on its object.
 /// </summary>
 public class TimeNumber : MonoBehaviour
 {
     public void SetSecond(int seconds)
     {
-        throw new System.NotImplementedException();
+        seconds = Mathf.Max(0, seconds);
+        GetComponent<UILabel>().text = string.Format("{0}:{1:D2}:{2:D2}", seconds / 3600, seconds / 60 % 60, seconds % 60);
     }
 }
