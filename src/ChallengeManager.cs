@@ -25,4 +25,13 @@ public static class ChallengeManager
     {
         throw new System.NotImplementedException();
     }
+
+    /// <summary>Takes the earlier challenge's reward, RewardCoinsPerStage for each stage it cleared; gives the coins.</summary>
+    public static int TakeChallengeReward()
+    {
+        DB.SetInt("ChallengeRewardMonth", DB.GetInt("ChallengeMonth"));
+        return DB.GetInt("ChallengeProgress") * RewardCoinsPerStage;
+    }
+
+    const int RewardCoinsPerStage = 50;
 }

@@ -4,4 +4,6 @@
 public class CloudNotice
 {
     public bool IsRead;
+    /// <summary>The notice's text.</summary>
+    public string Content;
 }

@@ -3,4 +3,6 @@
 /// </summary>
 public class NotificationItem
 {
+    /// <summary>Its text, localized.</summary>
+    public string Text;
 }

@@ -3,8 +3,14 @@
 /// </summary>
 public class UINoticeAlert : UIWindow
 {
+    public override void OnCreate()
+    {
+        base.OnCreate();
+        AddChildComponentMouseClick("OKBtn", () => LoginState.Instance.ClosePopUpWindow());
+    }
+
     public void SetPushItem(NotificationItem item)
     {
-        throw new System.NotImplementedException();
+        GetChildComponent<UILabel>("ContentTxt").text = item.Text;
     }
 }

@@ -3,4 +3,9 @@
 /// </summary>
 public class UIStageEditor : UIWindow
 {
+    public override void OnCreate()
+    {
+        base.OnCreate();
+        AddChildComponentMouseClick("CloseBtn", () => HideWindow(true));
+    }
 }

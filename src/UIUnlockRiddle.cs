@@ -3,4 +3,10 @@
 /// </summary>
 public class UIUnlockRiddle : UIWindow
 {
+    public override void OnCreate()
+    {
+        base.OnCreate();
+        GetChildComponent<UILabel>("ContentTxt").text = Localization.Get("UnlockRiddle");
+        AddChildComponentMouseClick("OKBtn", () => LoginState.Instance.ClosePopUpWindow());
+    }
 }
