@@ -75,7 +75,7 @@ public class UIDevelopControl : UIWindow
             }
             LocalUser.Current.StageFTUEFinished = LocalUser.Current.FinishedStageCount;
             DB.SetIntArray("StageStars", LocalUser.Current.StageStars);
-            DB.SetIntArray("StageStars", LocalUser.Current.StageStars);
+            DB.SetIntArray("StageScores", LocalUser.Current.StageScores);
             DB.SetInt("StageAvailableCount", LocalUser.Current.StageAvailableCount);
             DB.SetInt("FinishedStageCount", LocalUser.Current.FinishedStageCount);
 
@@ -193,11 +193,11 @@ public class UIDevelopControl : UIWindow
             GlobalVars.UseFTUE = !GlobalVars.UseFTUE;
             if (GlobalVars.UseFTUE)
             {
-                GetChildComponent<UIButton>("FtueOpen").normalSprite = "BtnCheck";
+                GetChildComponent<UIButton>("FtueOpen").normalSprite = "Radio_Open";
             }
             else
             {
-                GetChildComponent<UIButton>("FtueOpen").normalSprite = "BtnCheckDisable";
+                GetChildComponent<UIButton>("FtueOpen").normalSprite = "Radio_Close";
             }
         });
 
