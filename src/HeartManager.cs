@@ -40,4 +40,24 @@ public static class HeartManager
     {
         throw new System.NotImplementedException();
     }
+
+    /// <summary>
+    /// Takes what playing a stage costs: nothing during free hearts, else a heart, else an
+    /// Item_AddOneHeart; false when the player has none.
+    /// </summary>
+    public static bool UseHeart()
+    {
+        RefreshHeart();
+        if (IsFreeHeart())
+        {
+            return true;
+        }
+        if (HeartCount > 0)
+        {
+            HeartCount--;
+            DB.SetInt("HeartCount", HeartCount);
+            return true;
+        }
+        return GameUserItemManager.Instance.UseItem(PurchasedItem.Item_AddOneHeart, 1);
+    }
 }

@@ -1,20 +1,47 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
 /// <summary>
-/// A stage's data: step limit, star scores and collect targets.
+/// A stage's data: step limit, star scores, collect targets and time bomb. The stage table
+/// (Resources/StageTable) has a row per stage: steps, three star scores, colour:count targets and the
+/// moves before the time bomb goes off (0 for none); stages past the last row repeat the rows.
 /// </summary>
 public class StageData
 {
+    /// <summary>How many piece colours the board has.</summary>
+    public const int ColorCount = 6;
+
     public int StepLimit;
     public int[] StarScore;
     public int[] CollectCount;
     public TBlockColor[] CollectColors;
+    /// <summary>Moves before the time bomb goes off; 0 when the stage has none.</summary>
+    public int TimeBombStep;
 
     public static StageData CreateStageData()
     {
-        throw new System.NotImplementedException();
+        return new StageData();
     }
 
+    /// <summary>Loads the row of GlobalVars.CurStageNum.</summary>
     public void LoadCurrentStage()
     {
-        throw new System.NotImplementedException();
+        string[] rows = Resources.Load<TextAsset>("StageTable").text.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] row = rows[(GlobalVars.CurStageNum - 1) % (rows.Length - 1) + 1].Split('\t');
+        StepLimit = int.Parse(row[1]);
+        StarScore = new[] { int.Parse(row[2]), int.Parse(row[3]), int.Parse(row[4]) };
+        string[][] targets = row[5].Split(';').Select(t => t.Split(':')).ToArray();
+        CollectColors = targets.Select(t => (TBlockColor)int.Parse(t[0])).ToArray();
+        CollectCount = targets.Select(t => int.Parse(t[1])).ToArray();
+        TimeBombStep = int.Parse(row[6]);
+    }
+
+    /// <summary>A copy to play with: the steps and bomb moves left, and nothing collected yet.</summary>
+    public StageData CreatePlayingData()
+    {
+        StageData data = (StageData)MemberwiseClone();
+        data.CollectCount = new int[CollectCount.Length];
+        return data;
     }
 }

@@ -68,7 +68,7 @@ public class UIDevilRewards : UIWindow
         // Close stays hidden until the first reward has been granted and RefreshVideoBtn shows the
         // video offer.
         m_closeBtn.gameObject.SetActive(false);
-        m_hardStage = CapsConfig.GetHardStage(18);
+        m_hardStage = CapsConfig.GetHardStage(GlobalVars.CurStageNum);
         // Loop over the larger of the two counts so that slots beyond the stage's reward count are
         // hidden rather than left showing old data.
         int count = Math.Max(m_hardStage.Rewards.Items.Count, m_rewards.Count);

@@ -3,8 +3,11 @@
 /// </summary>
 public class UIFTUE : UIWindow
 {
+    /// <summary>Ends the tutorial of the current stage: the window goes and the stage counts as taught.</summary>
     public void EndFTUEStep()
     {
-        throw new System.NotImplementedException();
+        HideWindow(true);
+        LocalUser.Current.StageFTUEFinished = GlobalVars.CurStageNum;
+        DB.SetInt("StageFTUEFinished", GlobalVars.CurStageNum);
     }
 }

@@ -1,10 +1,28 @@
 /// <summary>
-/// The level's bottom bar with the item buttons.
+/// The level's bottom bar: the continue items that the player holds.
 /// </summary>
 public class UIGameBottom : UIWindow
 {
+    static readonly PurchasedItem[] Items = { PurchasedItem.ItemAfterGame_PlusStep, PurchasedItem.ItemAfterGame_PlusBombTime };
+
+    public override UIWindowManager.Anchor GetDefaultAnchor()
+    {
+        return UIWindowManager.Anchor.Bottom;
+    }
+
+    public override void OnShow()
+    {
+        base.OnShow();
+        UpdateItemButtons();
+    }
+
     public void UpdateItemButtons()
     {
-        throw new System.NotImplementedException();
+        foreach (PurchasedItem item in Items)
+        {
+            UnityEngine.Transform slot = GetChildComponent<UnityEngine.Transform>(item.ToString());
+            UIToolkits.FindComponent<UISprite>(slot, "Icon").spriteName = item.ToString();
+            UIToolkits.FindComponent<UILabel>(slot, "Num").text = GameUserItemManager.Instance.GetItemCount(item).ToString();
+        }
     }
 }

@@ -10,4 +10,10 @@ public class UIStageTarget : UIWindow
     }
 
     public TargetMode Mode { get; set; }
+
+    public override void OnShow()
+    {
+        base.OnShow();
+        GetChildComponent<UILabel>("Title").text = Localization.Get(Mode.ToString());
+    }
 }
