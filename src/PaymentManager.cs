@@ -125,8 +125,13 @@ public class PaymentManager
 
         m_coinCount = DB.GetInt("Coins");
         LocalUser.Current.Coins = m_coinCount;
+        PurchaseInTotal = DB.GetFloat("PurchaseInTotal");
+        PurchaseCount = DB.GetInt("PurchaseCount");
+        PurchaseTime = new DateTime(DB.GetLong("PurchaseTime"));
+        PurchaseStage = DB.GetInt("PurchaseStage");
 
         m_payImplement = new IAPManager();
+        LoadPaymentItems();
         AddProductsToPayImplement();
 
         if (m_payImplement != null && (!DelayInit))
@@ -689,6 +694,7 @@ public class PaymentManager
 
     public void RegisterDefaultCallBack(int index, System.Action callback)
     {
+        m_defaultCallBackMap[index] = callback;
     }
 
 
@@ -977,19 +983,14 @@ public class PaymentManager
                 try
                 {
 
-                    if (m_currentPayingSubItem.ProductId == kv.Key)
-                    {
-                        paidItem = m_currentPayingSubItem;
-                    }
-                    else
-                    {
-                        paidItem = GetPaymentItemProductID(kv.Key);
-                    }
+                    paidItem = GetPaymentItemProductID(kv.Key);
 
                     if (paidItem == null)
                     {
                         continue;
                     }
+                    m_currentPayingSubItem = paidItem;
+                    m_currentPayingItem = paidItem.PayItem;
 
                     if (LocalUser.Current.GameStatistics != null)
                     {
@@ -1001,16 +1002,18 @@ public class PaymentManager
 
                     if (m_buyCallback != null)
                     {
+                        PaymentSuccessStatistics(kv.Value);
                         PurchaseInTotal += paidItem.Price;
                         DB.SetFloat("PurchaseInTotal", PurchaseInTotal);
 
                         DB.SetInt("PurchaseCount", ++PurchaseCount);
 
+                        PurchaseTime = GlobalVars.TimeNow;
                         DB.SetLong("PurchaseTime", PurchaseTime.Ticks);
 
-                        DB.SetInt("PurchaseStage", LocalUser.Current.StageAvailableCount);
+                        PurchaseStage = LocalUser.Current.StageAvailableCount;
+                        DB.SetInt("PurchaseStage", PurchaseStage);
 
-                        PaymentSuccessStatistics(kv.Value);
                         if (FestivalManager.Instance.isFestivalMode)
                         {
                             FestivalManager.Instance.PurchaseAnalytics(paidItem.Price);
@@ -1216,4 +1219,24 @@ public class PaymentManager
         return minOrderItem;
     }
 
+    /// <summary>
+    /// The catalogue from the table "PaymentItems": pay index, name, product id, price in dollars,
+    /// coins, product type. The coin packs grant their coins even when no buyer waits for them.
+    /// </summary>
+    void LoadPaymentItems()
+    {
+        PaymentItems.Clear();
+        string text = ResourceManager.Singleton.LoadTextFile("PaymentItems");
+        foreach (string[] row in new ConfigOperator().ReadTextTable(text, new string[] { "\t", " " }))
+        {
+            int index = int.Parse(row[0]);
+            int coins = int.Parse(row[4]);
+            AddPaymentItem(index, row[1], row[2], row[3], float.Parse(row[3], System.Globalization.CultureInfo.InvariantCulture), coins)
+                .isSubscription = row[5] == "Subscription";
+            if (coins > 0)
+            {
+                RegisterDefaultCallBack(index, OnBuyCoinPackageSuccess);
+            }
+        }
+    }
 }

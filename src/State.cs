@@ -52,10 +52,20 @@ public class State
         window.ShowWindow();
     }
 
-    /// <summary>Opens the store on the given tab as a pop-up.</summary>
+    /// <summary>
+    /// Opens the store on the given tab as a pop-up; with keepPrevious it opens over the current pop-up
+    /// and leaves it out. A build with the store hidden says so instead.
+    /// </summary>
     public void PopUpStoreUI(UIStore.StoreTab tab, bool keepPrevious = false)
     {
-        throw new System.NotImplementedException();
+        if (GameEnviroment.Instance.HideStore == 1)
+        {
+            UIMessageBox.Show(Localization.Get("StoreHided"), true, null, "UIMessageTitle");
+            return;
+        }
+        UIStore store = UIWindowManager.Singleton.GetUIWindow<UIStore>();
+        store.Tab = tab;
+        Push(store, keepPrevious);
     }
 
     /// <summary>The pop-up on top, or null.</summary>
