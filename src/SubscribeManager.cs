@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// The subscription: whether it runs, its free trial and the subscriber's gift. The subscription's end is
-/// kept in DB ("SubscribeExpire", ticks), the gift's time in "SubscribeRewardTime".
+/// kept in DB ("VipEndTime", ticks), the gift's time in "SubscribeRewardTime".
 /// </summary>
 public class SubscribeManager
 {
@@ -33,7 +33,7 @@ public class SubscribeManager
 
     public bool SubscribeValidity()
     {
-        return new DateTime(DB.GetLong("SubscribeExpire")) > GlobalVars.TimeNow;
+        return new DateTime(DB.GetLong("VipEndTime")) > GlobalVars.TimeNow;
     }
 
     /// <summary>Whether the subscriber's gift (the star and colour buffs) is still in effect.</summary>
@@ -46,7 +46,7 @@ public class SubscribeManager
     public void OnSubscribeSuccess()
     {
         PaymentManager payment = PaymentManager.GetInstance();
-        DB.SetLong("SubscribeExpire", GlobalVars.TimeNow.AddSeconds(payment.SubscribeLeftTime((int)PayIndex.Subscribe)).Ticks);
+        DB.SetLong("VipEndTime", GlobalVars.TimeNow.AddSeconds(payment.SubscribeLeftTime((int)PayIndex.Subscribe)).Ticks);
         if (payment.IsFreeTrial((int)PayIndex.Subscribe))
         {
             DB.SetInt("KEY_HAD_FREE_SUBSCRIBE", 1);
@@ -63,7 +63,7 @@ public class SubscribeManager
 
     void OnSubscribeCancel()
     {
-        DB.DeleteKey("SubscribeExpire");
+        DB.DeleteKey("VipEndTime");
         HadSubscribe = false;
     }
 
