@@ -4,4 +4,5 @@
 public enum BucketScope
 {
     Application,
+    User,
 }

@@ -547,11 +547,17 @@ public class CloudFriends : CloudObject
         this["DataType"] = (int)KiiCloudDataType.UserFriends;
     }
 
-    /// <summary>
-    /// A plain auto-property with no Value key, so it is not stored through the indexer like the
-    /// other fields.
-    /// </summary>
-    public string Friends{ get; set; }
+    public string Friends
+    {
+        get
+        {
+            return this.Get<string>("Value1");
+        }
+        set
+        {
+            this["Value1"] = value;
+        }
+    }
 }
 
 /// <summary>

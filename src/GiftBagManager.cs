@@ -138,8 +138,9 @@ public class GiftBagManager : BaseManager
     public bool CheckCanPop(GiftBagManager.PopPos pos)
     {
         // HasBuyNewGiftBags is indexed directly by offer Id, so Ids must stay within that array's
-        // length.
-        if (m_currentGiftBags[(int)pos] != null && LocalUser.Current.HasBuyNewGiftBags[(int)m_currentGiftBags[(int)pos].Id] == 0)
+        // length. An offer past its hours is not offered again.
+        if (m_currentGiftBags[(int)pos] != null && LocalUser.Current.HasBuyNewGiftBags[(int)m_currentGiftBags[(int)pos].Id] == 0
+            && m_currentGiftBags[(int)pos].activeTime.AddHours(m_currentGiftBags[(int)pos].Duration) > GlobalVars.TimeNow)
         {
             return true;
         }
@@ -250,7 +251,7 @@ public class GiftBagManager : BaseManager
                 currentGift.uiPopCount++;
             }
 
-            if (LocalUser.Current.HasBuyNewGiftBags[(int)currentGift.Id] > 0)
+            if (!CheckCanPop(popPos))
             {
                 return;
             }
@@ -412,6 +413,8 @@ public class GiftBagManager : BaseManager
             return;
         }
 
+        // ProcessBuyGiftBag passes the callback on to UINewItem.ShowItems.
+        m_buyGiftCallback = callback;
         // PayIndex -1 marks a video offer. Sale is the number of videos needed to unlock it.
         if (CurrentGift.PayIndex == -1)
         {
@@ -440,9 +443,6 @@ public class GiftBagManager : BaseManager
         else
         {
             PaymentManager.GetInstance().CartType = "UIGift";
-            // The callback is kept only for store purchases. ProcessBuyGiftBag passes it on to
-            // UINewItem.ShowItems.
-            m_buyGiftCallback = callback;
             PaymentManager.GetInstance().BuyGiftBag(CurrentGift.PayIndex, ProcessBuyGiftBag);
         }
     }
@@ -478,6 +478,7 @@ public class GiftBagManager : BaseManager
                     GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "PetPoint", reward.Value, "Purchase", "NewGiftBag", null);
                 }
                 PetManager.Singleton.AddPetPoint(reward.Value);
+                UINewItem.AppendPetPoint(reward.Value);
             }
             if (reward.Type == GameRewardType.Item)
             {
@@ -607,9 +608,13 @@ public class GiftBagManager : BaseManager
                         }
                     }
 
-                    // Update runs before the login pop so that an expired offer restored from
-                    // storage is cleared first.
-                    Update();
+                    // Update runs on each restored slot before the login pop, so that an expired
+                    // offer restored from storage is cleared first.
+                    for (m_currentPopPos = PopPos.Login; m_currentPopPos < PopPos.Max; m_currentPopPos++)
+                    {
+                        Update();
+                    }
+                    m_currentPopPos = PopPos.None;
                     MapPopManager.PopGiftBag(PopPos.Login);
                 }
             }
@@ -827,17 +832,17 @@ public class GiftBagManager : BaseManager
         if (LeftActiveTime <= TimeSpan.Zero && CurrentGift != null)
         {
             // An offer that was shown PopMaxcount times without being bought is banned
-            // permanently. Only the slot in memory is cleared, so its saved keys stay.
-            if (CurrentGift.popCount == CurrentGift.PopMaxcount && !HasBuyCurrent)
+            // permanently, and its slot is freed with its saved keys.
+            bool banned = CurrentGift.popCount == CurrentGift.PopMaxcount && !HasBuyCurrent;
+            if (banned)
             {
                 DB.SetInt("BiftBagPopLimit_" + CurrentGift.Id, 1);//当前一次性推送达到最高次数（不会再弹起
                 if (GameEnviroment.Instance.EnableGA)
                 {
                     GA_Wrapper.AddDesignEvent("NewGiftBag:" + m_currentPopPos + ":PopLimitNotBuy_" + CurrentGift.GaKey + "_" + CurrentGift.Id);
                 }
-                m_currentGiftBags[(int)m_currentPopPos] = null;
             }
-            else if (LeftCDTime <= TimeSpan.Zero)
+            if (banned || LeftCDTime <= TimeSpan.Zero)
             {
                 // Once the cooldown is over, the slot is freed so PopGift can pick a new offer.
                 DB.DeleteKey(KEY_GIFT_ID + m_currentPopPos.ToInt());

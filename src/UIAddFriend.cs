@@ -1,10 +1,40 @@
 /// <summary>
-/// The window for finding and adding friends.
+/// The window for adding friends: it shows the player's own id and sends a friend request to the id
+/// typed in.
 /// </summary>
 public class UIAddFriend : UIWindow
 {
+    UILabel m_result;
+
+    public override void OnCreate()
+    {
+        m_result = GetChildComponent<UILabel>("Result");
+        AddChildComponentMouseClick("CloseBtn", () => LoginState.Instance.ClosePopUpWindow());
+        AddChildComponentMouseClick("SendBtn", OnSend);
+    }
+
     public void ShowAddFriendUI()
     {
-        throw new System.NotImplementedException();
+        if (CloudLoginManager.Instance.CurrLoginState != KiiLoginState.LoginSuccess)
+        {
+            UIMessageBox.Show(Localization.Get("NoticeNeedInternet"));
+            return;
+        }
+        GetChildComponent<UILabel>("MyId").text = CloudLoginManager.Instance.CurrentUser.User.ID;
+        m_result.text = string.Empty;
+        LoginState.Instance.PopUpWindow(this);
+    }
+
+    void OnSend()
+    {
+        UIInput friendId = GetChildComponent<UIInput>("FriendId");
+        if (friendId.value == string.Empty)
+        {
+            return;
+        }
+        CloudStore.Instance.UploadGameMessage(friendId.value, KiiMsgType.SendFriendRequest,
+            () => m_result.text = Localization.Get("FriendRequestSent"),
+            () => m_result.text = Localization.Get("NoticeNeedInternet"), string.Empty);
+        friendId.value = string.Empty;
     }
 }

@@ -88,6 +88,8 @@ namespace KiiCorp.Cloud.Storage
 
     public class KiiUser
     {
+        JObject m_fields;
+
         KiiUser(string id, string token)
         {
             ID = id;
@@ -145,6 +147,42 @@ namespace KiiCorp.Cloud.Storage
         public KiiBucket Bucket(string name)
         {
             return new KiiBucket(ID, name);
+        }
+
+        /// <summary>The user's custom fields: read from the server on first use, sent by Update.</summary>
+        JObject Fields
+        {
+            get { return m_fields ?? (m_fields = (JObject)(KiiServer.User(ID)["fields"] ?? new JObject()).DeepClone()); }
+        }
+
+        public object this[string key]
+        {
+            set
+            {
+                Fields[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
+            }
+        }
+
+        public IEnumerable<string> Keys()
+        {
+            return Fields.Properties().Select(p => p.Name).ToList();
+        }
+
+        public void Remove(string key)
+        {
+            Fields.Remove(key);
+        }
+
+        /// <summary>Replaces the user's custom fields on the server with the ones held here.</summary>
+        public void Update(KiiUserCallback callback)
+        {
+            CloudException error = KiiServer.Offline();
+            if (error == null)
+            {
+                KiiServer.User(ID)["fields"] = Fields.DeepClone();
+                KiiServer.Save();
+            }
+            callback?.Invoke(error == null ? this : null, error);
         }
 
         /// <summary>Deletes the user and everything in their buckets.</summary>
