@@ -50,7 +50,7 @@ public class UIGift : UIWindow
         m_videosLeft.gameObject.SetActive(video);
         if (!video)
         {
-            m_price.text = PaymentManager.GetInstance().GetPaymentItemByIndex(gift.PayIndex).GetDefaultSubItem().PriceStr;
+            m_price.text = "$" + PaymentManager.GetInstance().GetPaymentItemByIndex(gift.PayIndex).GetDefaultSubItem().PriceStr;
         }
         OnUpdate();
     }
