@@ -364,7 +364,7 @@ public class UIActivityDraw : UIWindow
             m_luckyDraw = true;
         }
         //--------------------SELL
-        m_worth.text = (m_randReward.sellPrice * 2 * m_drawMultipleTime).ToString();
+        m_worth.text = (m_randReward.sellPrice * m_drawMultipleTime).ToString();
         // Gold and draw tickets cannot be sold, so the sell UI is hidden for them.
         if (item.Type == GameRewardType.Gold || item.ItemId == PurchasedItem.ItemDrawChance)
         {
@@ -769,13 +769,22 @@ public class UIActivityDraw : UIWindow
         m_drawMultipleTime = 1;
         RefreshDrawCoin();
         RefreshDrawTrans();
+        RefreshDrawTimes();
 	}
 
     void OnDraw3()
     {
+        m_drawMultipleTime = 3;
+        RefreshDrawCoin();
+        RefreshDrawTrans();
+        RefreshDrawTimes();
     }
 
+    /// <summary>Marks the chosen multiple's button and shows the tickets that a draw takes.</summary>
     private void RefreshDrawTimes()
     {
+        m_draw1.transform.FindChild<UISprite>("Selected").gameObject.SetActive(m_drawMultipleTime == 1);
+        m_draw3.transform.FindChild<UISprite>("Selected").gameObject.SetActive(m_drawMultipleTime == 3);
+        m_drawByItem.FindChild<UILabel>("DrawItem").text = "x" + m_drawMultipleTime;
     }
 }

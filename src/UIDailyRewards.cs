@@ -130,6 +130,7 @@ public class UIDailyRewards : UIWindow
         int rewardDayIndex = rewardedDay % 7;
         if (canGetThisDay)
         {
+            DB.SetInt("VideoDaily", 0);
             // 刚开始的玩家轻量化
             if (rewardDayIndex == 0 && GlobalVars.PlayDays > 0)
             {

@@ -93,9 +93,7 @@ public class UINewItem : UIWindow
         {
             UIWindowManager.Singleton.CreateWindow<UINewItem>();
         }
-        // Takes off the amount just granted, but with the earlier running total added as well.
-        // Example: a first call with 50 subtracts 50, then a second call with 30 subtracts 80.
-        LocalUser.Current.Coins -= m_instance.m_addGold + goldNum;
+        LocalUser.Current.Coins -= goldNum;
         // Only the first non-zero gold claims a slot; later gold reuses it.
         if (m_instance.m_addGold == 0 && goldNum > 0)
         {
@@ -122,7 +120,7 @@ public class UINewItem : UIWindow
         {
             UIWindowManager.Singleton.CreateWindow<UINewItem>();
         }
-        PetManager.Singleton.AddPetPoint(-(m_instance.m_addPetPoint + petPointNum));
+        PetManager.Singleton.AddPetPoint(-petPointNum);
         if (m_instance.m_addPetPoint == 0 && petPointNum > 0)
         {
             m_instance.m_petPointIndex = m_instance.m_freeIndex;
