@@ -3,4 +3,13 @@
 /// </summary>
 public class UIPiggyClear : UIWindow
 {
+    public override void OnCreate()
+    {
+        GetChildComponent<UILabel>("LabelDes").text = Localization.Get("Piggy_Clear");
+        AddChildComponentMouseClick("OkBtn", delegate
+        {
+            PiggyManager.Instance.ClearPiggy();
+            LoginState.Instance.ClosePopUpWindow(true, false);
+        });
+    }
 }
