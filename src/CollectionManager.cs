@@ -135,10 +135,10 @@ public class CollectionManager : BaseManager
         }
         LoadCollectionReward(currentInfo.rewardPath);
 
-        CheckActive();
         // This snapshot lets the end-of-event popup show progress from before CheckActive reset
         // the counters.
-        lastCollectCount = CollectCount;
+        lastCollectCount = DB.GetInt(Key_Collect_Count);
+        CheckActive();
         tempCount = 0;
     }
 

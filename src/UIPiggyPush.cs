@@ -44,7 +44,7 @@ public class UIPiggyPush : UIWindow
 	{
 		if (PiggyManager.Instance.PushOnLogin) {
 			GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent ("Piggy:Login_emerge");
-			UnityEngine.Analytics.AnalyticsEvent.Custom("Piggy:Main_emerge");
+			UnityEngine.Analytics.AnalyticsEvent.Custom("Piggy:Login_emerge");
 		}
 
 		if (PiggyManager.Instance.PushOnFull) {
