@@ -1,3 +1,5 @@
+using System;
+
 /// <summary>
 /// The Christmas festival event.
 /// </summary>
@@ -5,6 +7,22 @@ public class ChristmasActivity : FestivalActivity
 {
     public ChristmasActivity()
     {
-        throw new System.NotImplementedException();
+        FestivalManager.Instance.LoadActivityConfig("ChristmasActivity", this);
+        Init();
+    }
+
+    public override void RefreshActive()
+    {
+        IsActive = GameEnviroment.Instance.OpenChristmas && GetActivityCountDown() > TimeSpan.Zero
+            && LocalUser.Current.StageAvailableCount >= openLevel;
+        if (IsActive)
+        {
+            FestivalManager.Instance.SetCurrentActivity(FestivalType.Christmas);
+        }
+    }
+
+    public override void ShowFestivalMap()
+    {
+        UIWindowManager.Singleton.GetUIWindow<UIChristmasMap>().ShowWindow();
     }
 }

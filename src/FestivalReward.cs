@@ -4,15 +4,17 @@
 public class FestivalReward
 {
     public GameRewards rewardItems;
+    private int m_stageId;
 
     public FestivalReward(string festivalName, int stageId, GameRewards rewards)
     {
-        throw new System.NotImplementedException();
+        m_stageId = stageId;
+        rewardItems = rewards;
     }
 
     /// <summary>Whether these rewards are due at the given finished stage.</summary>
     public bool IsSendRewards(int finishedStageId)
     {
-        throw new System.NotImplementedException();
+        return finishedStageId == m_stageId;
     }
 }

@@ -1,6 +1,6 @@
 /// <summary>
 /// The Christmas festival's map.
 /// </summary>
-public class UIChristmasMap : UIWindow
+public class UIChristmasMap : UIFestivalMap
 {
 }

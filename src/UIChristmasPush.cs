@@ -1,6 +1,6 @@
 /// <summary>
 /// The login pop-up that announces the Christmas festival.
 /// </summary>
-public class UIChristmasPush : UIWindow
+public class UIChristmasPush : UIFestivalPush
 {
 }

@@ -1,6 +1,6 @@
 /// <summary>
 /// The Halloween festival's map.
 /// </summary>
-public class UIHalloweenMap : UIWindow
+public class UIHalloweenMap : UIFestivalMap
 {
 }

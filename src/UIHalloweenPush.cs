@@ -1,6 +1,6 @@
 /// <summary>
 /// The login pop-up that announces the Halloween festival.
 /// </summary>
-public class UIHalloweenPush : UIWindow
+public class UIHalloweenPush : UIFestivalPush
 {
 }
