@@ -56,7 +56,7 @@ public class FestivalManager : BaseManager
     public override void Reload()
     {
         Instance = null;
-        new ActivityManager();
+        new FestivalManager();
     }
 
     private void Init()
