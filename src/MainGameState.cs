@@ -204,7 +204,6 @@ public class MainGameState : GameState
         int stars = GameLogic.Singleton.GetStar();
         if (stars > user.StageStars[index])
         {
-            user.TotalStar += stars - user.StageStars[index];
             user.StageStars[index] = stars;
             DB.SetIntArray("StageStars", user.StageStars);
         }

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's start component. Start creates the saved data's services, the managers and the window
-/// manager, then enters the map state; Update runs each frame's work.
+/// The game's start component. Start loads the tables and the saved player, creates the services, the
+/// managers and the window manager, then enters the map state and logs in to the cloud; Update runs each
+/// frame's work.
 /// </summary>
 public class Match3Application : BaseApplication
 {
@@ -17,15 +18,57 @@ public class Match3Application : BaseApplication
     void Start()
     {
         new UIWindowManager();
+        CustomConfig.InitVersionCode();
+        new ResourceManager();
+        new CapsConfig();
+        CustomConfig.Init(new ConfigOperator());
+        CustomConfig.InitBuildConfig(new ConfigOperator());
+        LocalUser.Current = new LocalUser();
         new CountDownManager().Load();
+        GlobalVars.UseMusic = DB.GetInt("Music", 1) == 1;
+        GlobalVars.UseSFX = DB.GetInt("SFX", 1) == 1;
+        GlobalVars.HasComment = DB.GetInt("HasComment");
+        GlobalVars.NeedPlayArearTip = DB.GetInt("NeedPlayArearTip");
+        GlobalVars.ABTest = DB.GetInt("ABTest");
+        AudioController.EnableMusic(GlobalVars.UseMusic);
+        AudioController.Instance.DisableAudio = !GlobalVars.UseSFX;
+
+        new ServerFlag();
+        GlobalVars.Ads = new AdsManager();
+        new GameUserItemManager();
+        new ItemTimeLimitManager();
+        new PetManager();
+        new FlyEffectManager();
+        new CameraEffectManager();
+        new InGameNoticeManager();
+        new TimeStageManager();
+        new ArchivementManager();
+        new CookyNotification();
+        ChallengeManager.Load();
+        PaymentManager.GetInstance().Init();
+        new SubscribeManager();
+        new MissionManager();
+        new ActivityManager();
+        new PiggyManager();
+        new FestivalManager();
+        new CollectionManager();
+        new ChasingManager();
+        new RiddleManager();
+        new GiftBagManager();
+        new CloudLoginManager().OnLoginSuccess = GiftBagManager.Instance.Init;
+
         ChangeState(new LoginState());
+        CloudLoginManager.Instance.RetryAutoLogin();
     }
 
     void Update()
     {
         Timer.Update();
         mCurGameState.Update();
+        HudManager.Instance.Update();
+        PaymentManager.GetInstance().Update();
         CountDownManager.Instance.Update();
+        GiftBagManager.Instance.Update();
         UIWindowManager.Singleton.OnUpdate();
     }
 }

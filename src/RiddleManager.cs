@@ -174,7 +174,6 @@ public class RiddleManager
         int pos = (CurStageNum - 1) * 3 + m_subLevel - 1;
         if (stars > user.RiddleStars[pos])
         {
-            user.TotalStar += stars - user.RiddleStars[pos];
             user.RiddleStars[pos] = stars;
         }
         user.RiddleProgress[CurStageNum - 1] = Math.Max(user.RiddleProgress[CurStageNum - 1], m_subLevel);

@@ -1,9 +1,6 @@
-// Starts the game as host/ does, each time as a fresh process would: every static of the game and of
-// the stand-ins goes back to its initial value first.
-using System;
+// Starts the game as host/ does. Each test body runs through Fresh.Run, as a fresh process would.
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +10,7 @@ public static class TestGame
 {
     public static string NewDir()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         return dir;
     }
@@ -22,16 +19,8 @@ public static class TestGame
     public static string Start(string dir = null)
     {
         dir = dir ?? NewDir();
-        ResetStatics();
         GameSession.Start(dir);
         return dir;
-    }
-
-    /// <summary>Quits (saving the keys) and starts again on the same folder.</summary>
-    public static void Restart(string dir)
-    {
-        GameSession.Run("quit");
-        Start(dir);
     }
 
     public static string Run(params string[] commands)
@@ -43,25 +32,5 @@ public static class TestGame
     public static void Save(string dir, string json)
     {
         File.WriteAllText(Path.Combine(dir, PlayerPrefs.FileName), json);
-    }
-
-    static void ResetStatics()
-    {
-        Assembly[] assemblies = { typeof(Match3Application).Assembly, typeof(GameObject).Assembly };
-        Type[] types = assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters).ToArray();
-        foreach (Type t in types)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsLiteral && !f.IsInitOnly)
-                {
-                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                }
-            }
-        }
-        foreach (Type t in types)
-        {
-            t.TypeInitializer?.Invoke(null, null);
-        }
     }
 }
