@@ -533,7 +533,7 @@ public class PaymentManager
         if (count <= 0)
             return false;
         
-        if (m_coinCount > 100000000)
+        if (m_coinCount >= 100000000)
         {
             if (GameEnviroment.Instance.EnableGA)
             {
