@@ -45,6 +45,15 @@ public class MainGameState : GameState
         GlobalVars.CurStageData = StageData.CreateStageData();
         GlobalVars.CurStageData.LoadCurrentStage();
         new GameLogic(GlobalVars.CurStageData);
+        // The end windows' art that their code expects and the placeholder prefabs lack: a label in
+        // each video button, the buy-1 and get-new buttons in their boards, the ad-discount hint hidden.
+        Transform art = Resources.Load<GameObject>("UI/UIGameEnd").transform;
+        art.Find("NormalBoard/PlayOnWithRewardedVideo/CountDown").GetComponent<UILabel>();
+        art.Find("Buy1Board/PlayOnWithBuy1");
+        art.Find("Buy1Board/Buy1Price");
+        art.Find("WatchVideoHintBoard").gameObject.SetActive(false);
+        Resources.Load<GameObject>("UI/UIDevilRewards").transform.Find("DoubleBtn/Label").GetComponent<UILabel>();
+        Resources.Load<GameObject>("UI/UIPiggyEffect").transform.Find("GetNewBoard/GetNewBtn");
         GameArea = new GameObject("Board");
         GameArea.AddComponent<UILabel>();
         GameArea.AddComponent<Animation>();
@@ -109,7 +118,7 @@ public class MainGameState : GameState
         TBlockColor[] cleared = new TBlockColor[UnityEngine.Random.Range(3, 6)];
         for (int i = 0; i < cleared.Length; i++)
         {
-            cleared[i] = (TBlockColor)UnityEngine.Random.Range(0, StageData.ColorCount);
+            cleared[i] = (TBlockColor)UnityEngine.Random.Range(1, StageData.ColorCount + 1);
             int target = Array.IndexOf(play.CollectColors, cleared[i]);
             if (target >= 0 && play.CollectCount[target] < GlobalVars.CurStageData.CollectCount[target])
             {
@@ -124,7 +133,7 @@ public class MainGameState : GameState
             play.TimeBombStep--;
         }
         logic.AddProgress(cleared.Length * PiecePoints);
-        GameArea.GetComponent<UILabel>().text = string.Format(Localization.Get("BoardCleared"), string.Join(" ", cleared.Select(c => (int)c)));
+        GameArea.GetComponent<UILabel>().text = string.Format(Localization.Get("BoardCleared"), string.Join(" ", cleared));
         UIWindowManager.Singleton.GetUIWindow<UIGameHead>().OnChangeStep(-1);
 
         if (logic.IsStageFinish())
@@ -222,7 +231,11 @@ public class MainGameState : GameState
             return;
         }
         GameLogic.Singleton.PauseGame();
-        UIMessageBox.ShowConfirm(Localization.Get("QuitLevelConfirm"), false, () => GameLogic.Singleton.ResumeGame(), QuitGame);
+        UIMessageBox.ShowConfirm(Localization.Get("QuitLevelConfirm"), true, () =>
+        {
+            ClosePopUpWindow();
+            GameLogic.Singleton.ResumeGame();
+        }, QuitGame);
     }
 
     protected override void QuitChallenge(bool submitData = true)

@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class StageData
 {
-    /// <summary>How many piece colours the board has.</summary>
+    /// <summary>How many piece colours the board has: TBlockColor 1 to 6.</summary>
     public const int ColorCount = 6;
 
     public int StepLimit;

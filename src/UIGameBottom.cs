@@ -16,6 +16,13 @@ public class UIGameBottom : UIWindow
         UpdateItemButtons();
     }
 
+    /// <summary>Follows the counts while the level runs (a continue may use an item).</summary>
+    public override void OnUpdate()
+    {
+        base.OnUpdate();
+        UpdateItemButtons();
+    }
+
     public void UpdateItemButtons()
     {
         foreach (PurchasedItem item in Items)

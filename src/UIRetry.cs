@@ -18,7 +18,7 @@ public class UIRetry : UIWindow
         GetChildComponent<UILabel>("Title").text = Localization.Get(won ? "StageClear" : "GameFailed");
         GetChildComponent<UILabel>("StageNum").text = string.Format(Localization.Get("StageInfoTitle"), GlobalVars.CurStageNum);
         GetChildComponent<UILabel>("Score").text = GameLogic.Singleton.GetProgress().ToString();
-        UIGameHead.ShowStars(this, GameLogic.Singleton.GetStar());
+        UIGameHead.ShowStars(this, won ? GameLogic.Singleton.GetStar() : 0);
         GetChildComponent<UnityEngine.Transform>("ReduceHeart").gameObject.SetActive(!won);
         GetChildComponent<UnityEngine.Transform>("NextBtn").gameObject.SetActive(won);
     }
