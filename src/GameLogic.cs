@@ -104,11 +104,13 @@ public class GameLogic
     public void AddStep(int step)
     {
         PlayingStageData.StepLimit += step;
+        UIWindowManager.Singleton.GetUIWindow<UIGameHead>().OnChangeStep(step);
     }
 
     public void AddTimeBombCountDownStep(int step)
     {
         PlayingStageData.TimeBombStep += step;
+        UIWindowManager.Singleton.GetUIWindow<UIGameHead>().OnChangeStep(0);
     }
 
     public void PlayAddStepAnim()
