@@ -115,12 +115,12 @@ public class PaymentTests
     public void AnUnpaidContinueBringsTheGameEndBack()
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\": 5, \"FinishedStageCount\": 4}");
+        TestGame.Save(dir, "{\"StageAvailableCount\": 9, \"FinishedStageCount\": 8}");
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
             UnityEngine.Random.InitState(1);
-            TestGame.Run("tap UIActivity/CancelBtn", "tap Map3D/Stage5", "tap UIStageInfo/PlayBtn");
+            TestGame.Run("tap UIActivity/CancelBtn", "tap Map3D/Stage9", "tap UIStageInfo/PlayBtn");
             for (int i = 0; i < 5; i++)
             {
                 TestGame.Run("tap Board");
