@@ -1152,7 +1152,7 @@ public class HudManager
             }
             GameState.Instance.PopUpQuitGameUI(true);
         }
-        else
+        else if (!GlobalVars.LockBackButton)
         {
             BaseApplication.BaseSingleton.mCurGameState.PopUpWindow(UIWindowManager.Singleton.CreateWindow<UIQuitConfirm>());
         }

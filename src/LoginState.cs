@@ -26,11 +26,21 @@ public class LoginState : State
             HudManager.Instance.ShowMapItems();
         }
         MapController.Instance.Show();
+        if (!login)
+        {
+            MapUI.Instance.ShowMapStory();
+        }
         if (login)
         {
             PopLoginWindows();
         }
         MapController.Instance.MoveToNewStage();
+    }
+
+    public override void OnExit()
+    {
+        base.OnExit();
+        MapController.Instance.Hide();
     }
 
     /// <summary>The pop-ups that a login offers, queued on the map in their slots.</summary>
@@ -53,6 +63,26 @@ public class LoginState : State
         }
         FestivalManager.Instance.LoginPush();
         CollectionManager.Instance.LoginPush();
+    }
+
+    /// <summary>
+    /// The map's pop-ups after a normal stage (GlobalVars.CurStageNum): lost, the challenge notice; won, the
+    /// rate prompt, and on the first win of the newest stage its reward, the challenge and riddle notices.
+    /// </summary>
+    public static void QueueStagePops(bool won)
+    {
+        if (!won)
+        {
+            MapPopManager.PopStartChallengeFromNormalGame();
+            return;
+        }
+        MapUI.Instance.CheckRatePop(GlobalVars.CurStageNum);
+        if (LocalUser.Current.NeedMoveHeadToNextStage > 0)
+        {
+            MapUI.Instance.CheckMapRewardPop(CapsConfig.GetLevelRewards(GlobalVars.CurStageNum));
+            MapUI.Instance.CheckChallengeNoticePop();
+            MapUI.Instance.CheckRiddleStagePop();
+        }
     }
 
     public override void Update()

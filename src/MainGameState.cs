@@ -95,6 +95,10 @@ public class MainGameState : GameState
                 DB.SetInt("NeedMoveHeadToNextStage", 1);
             }
         }
+        if (IsNormalStage())
+        {
+            LoginState.QueueStagePops(won);
+        }
     }
 
     /// <summary>One move of the board stand-in.</summary>

@@ -75,6 +75,12 @@ public class MapController
         ChangeMapArea(GetMapAreaIndex(m_headStage), true);
     }
 
+    /// <summary>Puts the map away while another state (a level) runs.</summary>
+    public void Hide()
+    {
+        m_map3DObj.SetActive(false);
+    }
+
     /// <summary>The fog covers the map while it is closed; not immediately, it comes or goes after FogTime.</summary>
     public void OpenFog(bool open, bool immediately)
     {
@@ -128,10 +134,10 @@ public class MapController
         OnUpdate();
     }
 
-    /// <summary>Opens the stage's info window; a stage not yet open is refused.</summary>
+    /// <summary>Opens the stage's info window; a stage not yet open is refused, and so is a tap while a pop-up covers the map.</summary>
     public void ClickStage(int stage)
     {
-        if (stage > OpenStage)
+        if (stage > OpenStage || LoginState.Instance.GetPopUpWindow() != null)
         {
             return;
         }

@@ -202,6 +202,7 @@ public class MapUI {
             BaseApplication.BaseSingleton.mCurGameState.ClosePopUpWindow();
         }, delegate
         {
+            BaseApplication.BaseSingleton.mCurGameState.ClosePopUpWindow();
             // Ad resume is turned off before leaving for the store page.
             GlobalVars.Ads.SetResumeAdOff();
             Application.OpenURL(GameEnviroment.Instance.RateUrl);
@@ -221,8 +222,6 @@ public class MapUI {
 
             GlobalVars.HasComment = 1;
             DB.SetInt("HasComment", GlobalVars.HasComment);
-
-            BaseApplication.BaseSingleton.mCurGameState.ClosePopUpWindow();
 
             DB.DeleteKey("NeedPopRate");
 

@@ -3,7 +3,6 @@ using UnityEngine;
 /// <summary>
 /// A sprite of the 3-D map, drawn from a mesh atlas.
 /// </summary>
-public class MeshAtlas : MonoBehaviour
+public class MeshAtlas : UISprite
 {
-    public string spriteName { get; set; }
 }

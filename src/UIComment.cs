@@ -9,11 +9,9 @@ public class UIComment : UIWindow
         GetChildComponent<UILabel>("ContentTxt").text = Localization.Get("CommentAsk");
         AddChildComponentMouseClick("OKBtn", () =>
         {
+            LoginState.Instance.ClosePopUpWindow();
             DB.SetInt("NeedPopRate", 1);
-            if (!MapUI.Instance.PopRate())
-            {
-                LoginState.Instance.ClosePopUpWindow();
-            }
+            MapUI.Instance.PopRate();
         });
         AddChildComponentMouseClick("CancelBtn", () => LoginState.Instance.ClosePopUpWindow());
     }
