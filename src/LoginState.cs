@@ -26,13 +26,13 @@ public class LoginState : State
             HudManager.Instance.ShowMapItems();
         }
         MapController.Instance.Show();
-        if (!login)
-        {
-            MapUI.Instance.ShowMapStory();
-        }
         if (login)
         {
             PopLoginWindows();
+        }
+        else
+        {
+            MapUI.Instance.ShowMapStory();
         }
         MapController.Instance.MoveToNewStage();
     }
