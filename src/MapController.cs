@@ -134,10 +134,10 @@ public class MapController
         OnUpdate();
     }
 
-    /// <summary>Opens the stage's info window; a stage not yet open is refused, and so is a tap while a pop-up covers the map.</summary>
+    /// <summary>Opens the stage's info window; a stage not yet open is refused.</summary>
     public void ClickStage(int stage)
     {
-        if (stage > OpenStage || LoginState.Instance.GetPopUpWindow() != null)
+        if (stage > OpenStage)
         {
             return;
         }

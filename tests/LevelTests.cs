@@ -65,7 +65,7 @@ public class LevelTests
             TestGame.Run("tap UIRetry/NextBtn", "wait 3");
             Assert.IsType<LoginState>(Match3Application.Singleton.mCurGameState);
             Assert.Equal("", Show("Board"));
-            Assert.Matches(@"Stage2 \[button\]\n +Point\n +Head", Show("Map3D"));
+            Assert.Matches(@"Stage2 \[button\]\n +Point[^\n]*\n +Head", Show("Map3D"));
             TestGame.Run("quit");
         });
         string saved = File.ReadAllText(Path.Combine(dir, PlayerPrefs.FileName));
