@@ -95,9 +95,12 @@ public class LoginState : State
         }
     }
 
-    /// <summary>Opens the list of challenges.</summary>
+    /// <summary>Opens the list of challenges: this month's challenge stages, at the one to play next.</summary>
     public void PopChallengeListUI()
     {
-        throw new System.NotImplementedException();
+        UIChallengeMap map = UIWindowManager.Singleton.GetUIWindow<UIChallengeMap>();
+        PopUpWindow(map);
+        map.Refresh(true);
+        map.RefreshRank();
     }
 }
