@@ -271,7 +271,7 @@ public class CookyHudManager : HudManager
                 PaymentManager.CoinsEvent = "FreeCoins";
                 PaymentManager.GetInstance().AddCoins(goldNum, true);
                 UINewItem.AppendGold(goldNum);
-                UINewItem.ShowItems(null);
+                UINewItem.ShowItems(ShowMapItems);
 
                 SetShowItem(true, false, false, false, false, false, false,false);
                 TDGAVirtualCurrency.OnReward(goldNum, "Ads");
@@ -345,6 +345,8 @@ public class CookyHudManager : HudManager
         }
         else
         {            
+            // The add-heart button hidden during free hearts comes back with the other add button.
+            m_addHeartBtn.gameObject.SetActive(m_addCoinBtn.gameObject.activeSelf);
             if(heartCount >= HeartManager.MaxHeartCount)
             {
                 m_heartTime.gameObject.SetActive(false);
@@ -858,8 +860,9 @@ public class CookyHudManager : HudManager
             && m_giftBagCountDownText != null
             && GiftBagManager.Instance.CheckCanPop(GiftBagManager.PopPos.Login))
         {
-            if (GiftBagManager.Instance.LeftActiveTime != TimeSpan.Zero)
+            if (GiftBagManager.Instance.LeftActiveTime > TimeSpan.Zero)
             {
+                m_giftBagCountDownText.gameObject.SetActive(true);
                 m_giftBagCountDownText.text = StringHelper.GetTimeCountDownString(GiftBagManager.Instance.LeftActiveTime);
             }
             else

@@ -9,8 +9,11 @@ public static class GlobalVars
     /// <summary>The ad layer.</summary>
     public static AdsManager Ads;
 
-    /// <summary>The object of the UI camera.</summary>
-    public static GameObject cameraUI;
+    /// <summary>The object of the UI camera, the one that draws the windows.</summary>
+    public static GameObject cameraUI
+    {
+        get { return UIWindowManager.Singleton.GetCamera(UIWindow.WindowCamera.UICamera).gameObject; }
+    }
 
     public static TAppFlow CurAppFlow;
     public static int CurStageNum;

@@ -533,6 +533,7 @@ public class HudManager
     private void RefreshMissionBtn()
     {
         bool collectMission = false;
+        bool remind = false;
         if (LocalUser.Current.StageAvailableCount < CapsConfig.Instance.OpenMissionStageNum)
         {
             m_missionBoard.gameObject.SetActive(false);
@@ -557,7 +558,7 @@ public class HudManager
                         // is measured inside one calendar year.
                         if(Mathf.Abs(m_lastClickMissionBtnDay - System.DateTime.Now.DayOfYear) >= 2)
                         {
-                            m_missionBoard.GetComponent<TweenScale>().enabled = true;
+                            remind = true;
                         }                        
                     }
                 }
@@ -565,6 +566,8 @@ public class HudManager
                 collectMission = false;
             }
             SetHudButtonState(m_missionBoard, 0, collectMission);
+            // SetHudButtonState stops the pulse of a board with nothing to collect, so the reminder starts after it.
+            m_missionBoard.GetComponent<TweenScale>().enabled |= remind;
         }
         
     }
@@ -1290,6 +1293,11 @@ public class HudManager
         // The HUD is reactivated so the fly targets have screen positions even after a delayed
         // hide.
         mUIObject.gameObject.SetActive(true);
+        // An infinite heart has no fly to the bag, so its callback runs on the next frame.
+        if (item == PurchasedItem.Item_InfiniteHeart)
+        {
+            Timer.AddDelayFunc(0f, endCb);
+        }
     }
 
     public virtual void PlayFlyItems(List<PurchasedItem> items, List<Transform> froms, List<int> nums, Action endCb)

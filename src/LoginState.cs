@@ -19,12 +19,10 @@ public class LoginState : State
         {
             MapUI.Create();
             new CookyMapController();
+            SceneLayout.Load("UIHud", "HudLayout");
             new CookyHudManager();
         }
-        else
-        {
-            HudManager.Instance.ShowMapItems();
-        }
+        HudManager.Instance.ShowMapItems();
         MapController.Instance.Show();
         if (login)
         {

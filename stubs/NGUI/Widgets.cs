@@ -77,7 +77,22 @@ public class UIButton : UIButtonColor
     bool m_touchable = true;
 
     public List<EventDelegate> onClick = new List<EventDelegate>();
-    public string normalSprite { get; set; } = "";
+    string m_normalSprite = "";
+
+    /// <summary>The sprite of the normal state; as in NGUI, setting it shows it on the button's sprite.</summary>
+    public string normalSprite
+    {
+        get { return m_normalSprite; }
+        set
+        {
+            m_normalSprite = value;
+            UISprite sprite = GetComponent<UISprite>();
+            if (sprite != null)
+            {
+                sprite.spriteName = value;
+            }
+        }
+    }
 
     /// <summary>Whether a touch reaches the button; switching it also shows the disabled state.</summary>
     public bool isEnabled
