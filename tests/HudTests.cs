@@ -64,6 +64,8 @@ public class HudTests
             Assert.Matches("DailyRewardBoard\n +DailyRewardBtn \\[button\\]\n +Aim", hud);
             Assert.Matches("LuckyDrawBoard\n.*\n.*\n +Count \"[1-9]\"", hud);
             Assert.Contains("TotalStarTxt \"8/147\"", hud);
+            TestGame.Run("tap UIHud/DailyRewardBtn");
+            Assert.True(Shown<UIDailyRewards>());
         });
     }
 
