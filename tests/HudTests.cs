@@ -175,6 +175,7 @@ public class HudTests
             Assert.Equal(typeof(UIChasingInfo), open("ChasingBtn"));
             Assert.Equal(typeof(UISubscribe), open("SubscribeBtn"));
             Assert.Equal(typeof(UIRiddleRetry), open("RiddleBtn"));
+            Assert.Equal(typeof(UIChallengeMap), open("ChallengeBtn"));
             open("SocialBtn");
             Assert.True(Shown<UISocial>());
             open("HalloweenBtn");
