@@ -203,6 +203,7 @@ public class MainGameState : GameState
         if (m_flow == TAppFlow.GameMode_Challenge)
         {
             ChallengeManager.CurrChallengeProgress++;
+            MissionManager.Instance.AddProgress(MissionManager.MissionType.Challenge, 1);
         }
         if (!IsNormalStage())
         {
@@ -211,6 +212,8 @@ public class MainGameState : GameState
         LocalUser user = LocalUser.Current;
         int index = m_stage - 1;
         int stars = GameLogic.Singleton.GetStar();
+        MissionManager.Instance.AddProgress(MissionManager.MissionType.WinStage, 1);
+        MissionManager.Instance.AddProgress(MissionManager.MissionType.Star, stars);
         if (stars > user.StageStars[index])
         {
             user.StageStars[index] = stars;

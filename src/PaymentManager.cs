@@ -548,6 +548,7 @@ public class PaymentManager
             LocalUser.Current.GameStatistics.TotalCostGold += count;
             DB.SetInt("Coins", m_coinCount);
             LocalUser.Current.Coins = m_coinCount;
+            MissionManager.Instance.AddProgress(MissionManager.MissionType.SpendCoins, count);
 
             if (m_coinCount < 100 && !DB.HasKey("LowCoinsTime"))
             {

@@ -180,6 +180,7 @@ public class RiddleManager
         DB.SetInt("TotalStar", user.TotalStar);
         DB.SetIntArray("RiddleStars", user.RiddleStars);
         DB.SetIntArray("RiddleProgress", user.RiddleProgress);
+        MissionManager.Instance.AddProgress(MissionManager.MissionType.Riddle, 1);
         GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("Riddle:Pass:" + CurStageNum + "-" + m_subLevel, score);
         if (OnPassCurrentLevel != null)
         {
