@@ -30,7 +30,17 @@ public class LoginState : State
         {
             PopLoginWindows();
         }
+        else
+        {
+            MapUI.Instance.ShowMapStory();
+        }
         MapController.Instance.MoveToNewStage();
+    }
+
+    public override void OnExit()
+    {
+        base.OnExit();
+        MapController.Instance.Hide();
     }
 
     /// <summary>The pop-ups that a login offers, queued on the map in their slots.</summary>
@@ -55,6 +65,26 @@ public class LoginState : State
         CollectionManager.Instance.LoginPush();
     }
 
+    /// <summary>
+    /// The map's pop-ups after a normal stage (GlobalVars.CurStageNum): lost, the challenge notice; won, the
+    /// rate prompt, and on the first win of the newest stage its reward, the challenge and riddle notices.
+    /// </summary>
+    public static void QueueStagePops(bool won)
+    {
+        if (!won)
+        {
+            MapPopManager.PopStartChallengeFromNormalGame();
+            return;
+        }
+        MapUI.Instance.CheckRatePop(GlobalVars.CurStageNum);
+        if (LocalUser.Current.NeedMoveHeadToNextStage > 0)
+        {
+            MapUI.Instance.CheckMapRewardPop(CapsConfig.GetLevelRewards(GlobalVars.CurStageNum));
+            MapUI.Instance.CheckChallengeNoticePop();
+            MapUI.Instance.CheckRiddleStagePop();
+        }
+    }
+
     public override void Update()
     {
         base.Update();
@@ -65,9 +95,12 @@ public class LoginState : State
         }
     }
 
-    /// <summary>Opens the list of challenges.</summary>
+    /// <summary>Opens the list of challenges: this month's challenge stages, at the one to play next.</summary>
     public void PopChallengeListUI()
     {
-        throw new System.NotImplementedException();
+        UIChallengeMap map = UIWindowManager.Singleton.GetUIWindow<UIChallengeMap>();
+        PopUpWindow(map);
+        map.Refresh(true);
+        map.RefreshRank();
     }
 }
