@@ -93,7 +93,8 @@ public class UINewItem : UIWindow
         {
             UIWindowManager.Singleton.CreateWindow<UINewItem>();
         }
-        // The gold is granted (and saved) already: the counter shows the saved coins less this batch's gold until OK.
+        // The gold is granted (and saved) already: the counter shows the saved coins less this
+        // batch's gold until OK gives it back.
         LocalUser.Current.Coins = DB.GetInt("Coins") - (m_instance.m_addGold + goldNum);
         // Only the first non-zero gold claims a slot; later gold reuses it.
         if (m_instance.m_addGold == 0 && goldNum > 0)
