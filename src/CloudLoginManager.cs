@@ -70,7 +70,7 @@ public class CloudLoginManager
         }
     }
 
-    /// <summary>Saves the LocalUser fields as the user's record on the cloud.</summary>
+    /// <summary>Saves the LocalUser fields and properties as the user's record on the cloud.</summary>
     public void UploadUserData(Action onSuccess = null, Action onError = null)
     {
         if (CurrLoginState != KiiLoginState.LoginSuccess)
@@ -84,6 +84,10 @@ public class CloudLoginManager
         foreach (FieldInfo field in typeof(LocalUser).GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             CurrentUser.User[field.Name] = field.GetValue(LocalUser.Current);
+        }
+        foreach (PropertyInfo property in typeof(LocalUser).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        {
+            CurrentUser.User[property.Name] = property.GetValue(LocalUser.Current);
         }
         CurrentUser.User.Update((user, error) =>
         {

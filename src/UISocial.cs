@@ -13,6 +13,7 @@ public class UISocial : UIWindow
     public override void OnCreate()
     {
         m_list = GetChildComponent<Transform>("MsgList");
+        GetChildComponent<UILabel>("NoMsg").text = Localization.Get("SocialNoMsg");
         AddChildComponentMouseClick("CloseBtn", () => LoginState.Instance.ClosePopUpWindow());
         AddChildComponentMouseClick("AddFriendBtn", () => UIWindowManager.Singleton.GetUIWindow<UIAddFriend>().ShowAddFriendUI());
         AddChildComponentMouseClick("InviteBtn", () => LoginState.Instance.PopUpSubWindow(UIWindowManager.Singleton.GetUIWindow<UINewInviteFriends>()));
