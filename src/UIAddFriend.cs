@@ -5,10 +5,12 @@
 public class UIAddFriend : UIWindow
 {
     UILabel m_result;
+    UIInput m_friendId;
 
     public override void OnCreate()
     {
         m_result = GetChildComponent<UILabel>("Result");
+        m_friendId = GetChildComponent<UIInput>("FriendId");
         AddChildComponentMouseClick("CloseBtn", () => LoginState.Instance.ClosePopUpWindow());
         AddChildComponentMouseClick("SendBtn", OnSend);
     }
@@ -27,14 +29,13 @@ public class UIAddFriend : UIWindow
 
     void OnSend()
     {
-        UIInput friendId = GetChildComponent<UIInput>("FriendId");
-        if (friendId.value == string.Empty)
+        if (m_friendId.value == string.Empty)
         {
             return;
         }
-        CloudStore.Instance.UploadGameMessage(friendId.value, KiiMsgType.SendFriendRequest,
+        CloudStore.Instance.UploadGameMessage(m_friendId.value, KiiMsgType.SendFriendRequest,
             () => m_result.text = Localization.Get("FriendRequestSent"),
             () => m_result.text = Localization.Get("NoticeNeedInternet"), string.Empty);
-        friendId.value = string.Empty;
+        m_friendId.value = string.Empty;
     }
 }
