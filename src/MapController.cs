@@ -75,6 +75,12 @@ public class MapController
         ChangeMapArea(GetMapAreaIndex(m_headStage), true);
     }
 
+    /// <summary>Puts the map away while another state (a level) runs.</summary>
+    public void Hide()
+    {
+        m_map3DObj.SetActive(false);
+    }
+
     /// <summary>The fog covers the map while it is closed; not immediately, it comes or goes after FogTime.</summary>
     public void OpenFog(bool open, bool immediately)
     {
