@@ -91,6 +91,15 @@ public class MainGameState : GameState
     /// </summary>
     void AfterStage(bool won)
     {
+        if (won)
+        {
+            CollectionManager.Instance.AddCollectCount();
+            ChasingManager.Instance.ChangeStateWhenWin(m_stage);
+        }
+        else
+        {
+            CollectionManager.Instance.ClearTempCollect();
+        }
         LocalUser user = LocalUser.Current;
         if (won && IsNormalStage() && m_stage == user.StageAvailableCount && user.FinishedStageCount < m_stage)
         {

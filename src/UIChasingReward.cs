@@ -15,6 +15,7 @@ public class UIChasingReward : UIWindow
         {
             ChasingManager.Instance.SendRewards(m_rewards);
             m_rewards = null;
+            MapController.Instance.RefreshChasingIcon();
             LoginState.Instance.ClosePopUpWindow(true, false);
         });
     }

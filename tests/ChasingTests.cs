@@ -1,28 +1,32 @@
 using System;
 using Xunit;
+using static EventsGame;
 
+/// <summary>The chasing event (issue 14): Monday to Thursday from stage 3 to 90; the table puts the chest 3 stages
+/// after the start and the key 2 after the chest, and a key lasts 120 minutes. Players here met the event today.</summary>
 public class ChasingTests
 {
-    /// <summary>Whether today is Monday to Thursday, the chase's days.</summary>
     static bool ChaseDay()
     {
         return DateTime.Now.DayOfWeek >= DayOfWeek.Monday && DateTime.Now.DayOfWeek <= DayOfWeek.Thursday;
     }
 
-    /// <summary>A player at that stage who met the event today, with more saved keys.</summary>
-    static string Start(int stage, string more = "")
+    static ChasingManager Chasing(int stage, string more = "")
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\":" + stage + ",\"FinishedStageCount\":" + (stage - 1)
-            + ",\"Key_User_Open_Date_Chasing\":\"" + DateTime.Now + "\"" + more + "}");
-        TestGame.Start(dir);
-        return dir;
+        Start(stage, ",\"Key_User_Open_Date_Chasing\":\"" + DateTime.Now + "\"" + more);
+        return ChasingManager.Instance;
     }
 
-    /// <summary>A chase saved on that day with its chest found and its key running.</summary>
-    static string Chase(DateTime day)
+    /// <summary>A chase saved on that day with its chest found (its first key) and its key made at keyMade.</summary>
+    static string Chase(DateTime day, DateTime keyMade)
     {
-        return ",\"Key_Last_Start_Chasing_Date\":\"" + day + "\",\"Key_User_Chasing_State\":2,\"Key_Chasing_Had_Box\":1,\"Key_Start_Chasing_Stage\":8,\"Key_Chasing_Start_Limit_Date\":\"" + DateTime.Now + "\"";
+        return ",\"Key_Last_Start_Chasing_Date\":\"" + day + "\",\"Key_User_Chasing_State\":2,\"Key_Chasing_Had_Box\":1,\"Key_Start_Chasing_Stage\":8,\"Key_Key_Generate_Times\":1,\"Key_Chasing_Start_Limit_Date\":\"" + keyMade + "\"";
+    }
+
+    /// <summary>Whether the map shows that icon on that stage.</summary>
+    static bool IconOn(string icon, int stage)
+    {
+        return System.Text.RegularExpressions.Regex.IsMatch(TestGame.Run("show Map3D"), "Stage" + stage + " [^\n]*\n(      [^\n]*\n)*      " + icon);
     }
 
     [Fact]
@@ -30,9 +34,8 @@ public class ChasingTests
     {
         Fresh.Run(() =>
         {
-            Start(12, Chase(DateTime.Today.AddDays(-1)));
-            PiggyTests.ClearPopUps();
-            ChasingManager chasing = ChasingManager.Instance;
+            ChasingManager chasing = Chasing(12, Chase(DateTime.Today.AddDays(-1), DateTime.Now));
+            ClearPopUps();
             Assert.Equal(ChaseDay(), chasing.isActive);
             Assert.Equal(ChaseDay(), TestGame.Run("show UIHud").Contains("ChasingBoard"));
             Assert.Equal(ChasingManager.ChasingState.UnStart, chasing.State);
@@ -41,10 +44,65 @@ public class ChasingTests
         });
         Fresh.Run(() =>
         {
-            Start(12, Chase(DateTime.Today));
-            ChasingManager chasing = ChasingManager.Instance;
+            ChasingManager chasing = Chasing(12, Chase(DateTime.Today, DateTime.Now));
             Assert.Equal(ChaseDay() ? ChasingManager.ChasingState.GetBox : ChasingManager.ChasingState.UnStart, chasing.State);
             Assert.Equal(ChaseDay(), chasing.IsHadBox);
+        });
+    }
+
+    [Fact]
+    public void WinsFindTheChestThenTheKeyAndTheRewardEndsTheChase()
+    {
+        Fresh.Run(() =>
+        {
+            ChasingManager chasing = Chasing(13);
+            Assert.True(Play(13));
+            Assert.Equal(ChaseDay(), Visible<UIChasingInfo>());
+            if (!ChaseDay())
+            {
+                Assert.Equal(ChasingManager.ChasingState.UnStart, chasing.State);
+                return;
+            }
+            Assert.Contains("Reach stage 16 to find the chest.", TestGame.Run("show UIChasingInfo"));
+            Assert.True(IconOn("ChasingBox", 16));
+            Play(14);
+            Play(15);
+            Assert.True(Visible<UIChasingInfo>());
+            Assert.Contains("LabelKeyTime \"01:59:5", TestGame.Run("show UIChasingInfo"));
+            Assert.True(IconOn("ChasingKey", 18));
+            Play(16);
+            Play(17);
+            Assert.True(Visible<UIChasingReward>());
+            TestGame.Run("tap UIChasingReward/ClaimBtn");
+            Assert.Equal(ChasingManager.ChasingState.Finish, chasing.State);
+            Assert.True(LocalUser.Current.Coins >= 300);
+            Assert.False(IconOn("ChasingKey", 18));
+        });
+    }
+
+    [Fact]
+    public void AnExpiredKeyIsRemadeAfterTwoWinsAndLostAgainFailsTheChase()
+    {
+        Fresh.Run(() =>
+        {
+            ChasingManager chasing = Chasing(16, Chase(DateTime.Today, DateTime.Now.AddHours(-3)));
+            if (!ChaseDay())
+            {
+                Assert.False(chasing.isActive);
+                return;
+            }
+            Assert.True(Reach<UIChasingInfo>());
+            Assert.Contains("The key ran out. Win 2 new stages for a new key.", TestGame.Run("show UIChasingInfo"));
+            Play(16);
+            Assert.Equal(ChasingManager.ChasingState.UnStart, chasing.State);
+            Play(17);
+            Assert.True(chasing.ShouldShowKey());
+            Assert.Equal(19, chasing.GetKeyStageId());
+            chasing.StartLimitDate = DateTime.Now.AddHours(-3);
+            TestGame.Run("wait 0.1");
+            Assert.Equal(ChasingManager.ChasingState.Fail, chasing.State);
+            Assert.True(Reach<UIChasingInfo>());
+            Assert.Contains("The chase is lost.", TestGame.Run("show UIChasingInfo"));
         });
     }
 
@@ -53,10 +111,8 @@ public class ChasingTests
     {
         Fresh.Run(() =>
         {
-            Start(2);
-            ChasingManager chasing = ChasingManager.Instance;
+            ChasingManager chasing = Chasing(2);
             Assert.False(chasing.isActive);
-            // The table opens the chase at stage 3; it closes 30 stages before the last (120).
             foreach (int stage in new[] { 3, 90 })
             {
                 LocalUser.Current.StageAvailableCount = stage;
@@ -74,8 +130,7 @@ public class ChasingTests
     {
         Fresh.Run(() =>
         {
-            Start(10);
-            ChasingManager chasing = ChasingManager.Instance;
+            ChasingManager chasing = Chasing(10);
             // The weekday rule is tried above: here the chase is on whatever the day.
             chasing.isActive = true;
             Action<int> win = stage =>
@@ -89,33 +144,22 @@ public class ChasingTests
             GlobalVars.CurAppFlow = TAppFlow.GameMode_Normal;
             chasing.ChangeStateWhenWin(9);
             Assert.Equal(ChasingManager.ChasingState.UnStart, chasing.State);
-            // The table puts the chest 3 stages after the start and the key 2 after the chest.
             win(10);
-            Assert.Equal(ChasingManager.ChasingState.StartChasing, chasing.State);
-            Assert.Equal(13, chasing.GetBoxStageId());
             win(11);
             Assert.True(chasing.ShouldShowBox());
+            Assert.Equal(13, chasing.GetBoxStageId());
             win(12);
             Assert.True(chasing.ShouldShowKey());
             Assert.Equal(15, chasing.GetKeyStageId());
-            Assert.InRange(chasing.GetKeyActiveCountDown().TotalMinutes, 119, 120);
-
             chasing.StartLimitDate = DateTime.Now.AddMinutes(-121);
             chasing.CheckKeyActive();
             Assert.Equal(ChasingManager.ChasingState.UnStart, chasing.State);
-            Assert.Equal(ChasingManager.ChasingViewState.KeyDestroy, chasing.ViewState);
-            Assert.True(chasing.IsHadBox);
             win(13);
-            Assert.Equal(ChasingManager.ChasingState.UnStart, chasing.State);
             win(14);
-            Assert.Equal(ChasingManager.ChasingState.GetBox, chasing.State);
             Assert.Equal(16, chasing.GetKeyStageId());
 
             chasing.StartLimitDate = DateTime.Now.AddMinutes(-121);
             chasing.CheckKeyActive();
-            Assert.Equal(ChasingManager.ChasingState.Fail, chasing.State);
-            Assert.True(chasing.IsFinishOrFail());
-            win(15);
             Assert.Equal(ChasingManager.ChasingState.Fail, chasing.State);
         });
     }

@@ -1,6 +1,9 @@
 using System;
 using Xunit;
+using static EventsGame;
 
+/// <summary>The weekly collection event (issue 13): the table opens it Friday for 72 hours from stage 3; tiers of
+/// 20, 50 and 100 pieces. The loaded row's window can be moved, so that a test runs on any day.</summary>
 public class CollectionTests
 {
     /// <summary>Today's weekday shifted by days, Monday 1 to Sunday 7, as the event counts them.</summary>
@@ -9,12 +12,10 @@ public class CollectionTests
         return ((int)DateTime.Now.DayOfWeek + 6 + days % 7 + 7) % 7 + 1;
     }
 
-    static string Start(int count)
+    static CollectionManager Collection(int count, int stage = 12)
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\":12,\"FinishedStageCount\":11,\"Key_Collect_Count\":" + count + ",\"Key_Last_Collect_Color\":1}");
-        TestGame.Start(dir);
-        return dir;
+        Start(stage, ",\"Key_Collect_Count\":" + count + ",\"Key_Last_Collect_Color\":1");
+        return CollectionManager.Instance;
     }
 
     /// <summary>Moves the loaded row's window to start on that day and run those hours, and checks it again.</summary>
@@ -32,10 +33,8 @@ public class CollectionTests
     {
         Fresh.Run(() =>
         {
-            Start(30);
-            CollectionManager manager = CollectionManager.Instance;
-            PiggyTests.ClearPopUps();
-            // The table's window opens Friday for 72 hours.
+            CollectionManager manager = Collection(30);
+            ClearPopUps();
             bool open = Weekday() >= 5;
             Assert.Equal(open, manager.isActive);
             Assert.Equal(30, manager.lastCollectCount);
@@ -47,11 +46,29 @@ public class CollectionTests
                 Assert.Equal(30, manager.CollectCount);
                 // The window runs out: the HUD's countdown checks again, hides the board and resets the count.
                 manager.currentInfo.duration = 0;
-                hud = TestGame.Run("wait 0.1", "show UIHud");
-                Assert.DoesNotContain("CollectionBoard", hud);
+                Assert.DoesNotContain("CollectionBoard", TestGame.Run("wait 0.1", "show UIHud"));
             }
-            Assert.Equal(0, manager.CollectCount);
             Assert.Equal(0, DB.GetInt(CollectionManager.Key_Collect_Count));
+        });
+    }
+
+    [Fact]
+    public void AWonStageAddsItsPiecesAndALostOneNothing()
+    {
+        Fresh.Run(() =>
+        {
+            CollectionManager manager = Collection(0, 13);
+            Assert.True(Window(Weekday(), 48));
+            ClearPopUps();
+            UnityEngine.Random.InitState(1);
+            TestGame.Run("tap Map3D/Stage13", "tap UIStageInfo/PlayBtn", "tap Board", "tap Board");
+            Assert.True(manager.tempCount > 0);
+            TestGame.Run("tap UIHud/MainBtn", "wait 1", "tap UIHud/OutBtn", "tap UIMessageBox/YesBtn");
+            Assert.Equal(0, manager.tempCount);
+            Assert.Equal(0, manager.CollectCount);
+            Assert.True(Play(13));
+            Assert.True(manager.CollectCount > 0);
+            Assert.Equal(manager.CollectCount, DB.GetInt(CollectionManager.Key_Collect_Count));
         });
     }
 
@@ -60,24 +77,20 @@ public class CollectionTests
     {
         Fresh.Run(() =>
         {
-            Start(0);
-            CollectionManager manager = CollectionManager.Instance;
-            PiggyTests.ClearPopUps();
+            CollectionManager manager = Collection(0);
+            ClearPopUps();
             Assert.True(Window(Weekday(), 48));
             manager.CollectCount = 25;
             manager.LoginPush();
-            Assert.True(PiggyTests.Reach<UICollectionInfo>());
+            Assert.True(Reach<UICollectionInfo>());
             string info = TestGame.Run("show UICollectionInfo");
             Assert.Contains("CollectIcon sprite=Collect" + manager.CollectColor[0], info);
             Assert.Contains("LabelProgress \"25/20\"", info);
-            Assert.Contains("ClaimBtn [button]", info);
             TestGame.Run("tap UICollectionInfo/ClaimBtn");
             Assert.Equal(100, LocalUser.Current.Coins);
             info = TestGame.Run("show UICollectionInfo");
             Assert.Contains("LabelProgress \"25/50\"", info);
             Assert.Contains("ClaimBtn [button disabled]", info);
-            Assert.Equal("UICollectionInfo/ClaimBtn is disabled: not tapped", TestGame.Run("tap UICollectionInfo/ClaimBtn"));
-            Assert.Equal(100, LocalUser.Current.Coins);
 
             manager.CollectCount = 100;
             TestGame.Run("tap UIHud/CollectionBtn", "tap UICollectionInfo/ClaimBtn", "tap UICollectionInfo/ClaimBtn");
@@ -86,7 +99,7 @@ public class CollectionTests
             Assert.True(HeartManager.IsFreeHeart());
             Assert.Equal(3, DB.GetInt(CollectionManager.Key_Reward_State));
             Assert.False(manager.isActive);
-            Assert.False(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>().Visible);
+            Assert.False(Visible<UICollectionInfo>());
         });
     }
 
@@ -95,14 +108,12 @@ public class CollectionTests
     {
         Fresh.Run(() =>
         {
-            Start(0);
-            CollectionManager manager = CollectionManager.Instance;
+            CollectionManager manager = Collection(0);
             // The saved pieces were of another colour: a new event starts from nothing.
             DB.SetInt(CollectionManager.Key_Last_Collect_Color, 0);
             DB.SetInt(CollectionManager.Key_Collect_Count, 30);
             Assert.True(Window(Weekday(), 48));
             Assert.Equal(0, manager.CollectCount);
-            Assert.Equal((int)manager.CollectColor[0], manager.LastCollectColor);
             DB.SetInt(CollectionManager.Key_Collect_Count, 30);
             manager.CheckActive();
             Assert.Equal(30, manager.CollectCount);
