@@ -53,9 +53,6 @@ public class RiddleManager
                 boxRewards = row[2] == "None" ? new GameRewards() : CapsConfig.TranslateStrToRewards(row[3]),
                 boxTime = row[4].ToInt(),
             }).ToList();
-        LocalUser user = LocalUser.Current;
-        Array.Resize(ref user.RiddleStars, m_datas.Count * 3);
-        Array.Resize(ref user.RiddleProgress, m_datas.Count);
     }
 
     /// <summary>The riddle stage being shown or played, from 1.</summary>
@@ -167,7 +164,7 @@ public class RiddleManager
         return GameEnviroment.Instance.OpenDevModeOnMobile;
     }
 
-    /// <summary>The entered sub-level is won: its best stars are kept (and added to the total) and the next sub-level opens.</summary>
+    /// <summary>The entered sub-level is won: its best stars are kept and the next sub-level opens.</summary>
     public void PassCurrentSubLevel(int stars, int score)
     {
         LocalUser user = LocalUser.Current;
@@ -177,7 +174,6 @@ public class RiddleManager
             user.RiddleStars[pos] = stars;
         }
         user.RiddleProgress[CurStageNum - 1] = Math.Max(user.RiddleProgress[CurStageNum - 1], m_subLevel);
-        DB.SetInt("TotalStar", user.TotalStar);
         DB.SetIntArray("RiddleStars", user.RiddleStars);
         DB.SetIntArray("RiddleProgress", user.RiddleProgress);
         GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("Riddle:Pass:" + CurStageNum + "-" + m_subLevel, score);

@@ -55,7 +55,7 @@ public class UIFestivalMap : UIWindow
         FestivalEnergy energy = FestivalManager.Instance.CurrentActivity.energy;
         energy.RefreshEnergy();
         TimeSpan left = FestivalManager.Instance.GetActivityTime();
-        m_timeTxt.text = StringHelper.GetTimeCountDownString(left);
+        m_timeTxt.text = UIFestivalPush.TimeLeftText(left);
         m_energyTxt.text = energy.EnergyCount + "/" + energy.maxEnergyCount;
         TimeSpan refill = energy.GetEnergyCountDown();
         m_energyTimeTxt.text = refill == TimeSpan.MinValue ? Localization.Get("Full") : StringHelper.GetTimeCountDownString(refill);

@@ -133,6 +133,10 @@ public class UIRiddle : UIWindow
         {
             int time = RiddleManager.Singleton.GetCountDownLeftTime();
             m_openBoxTimeTxt.SetSecond(time);
+            if (time <= 0)
+            {
+                Refresh();
+            }
         }
     }
 
@@ -186,6 +190,7 @@ public class UIRiddle : UIWindow
     {
         UIUnlockItem ui = UIWindowManager.Singleton.CreateWindow<UIUnlockItem>();
         ui.SetRewards(RiddleManager.Singleton.GetNextBoxRewards());
+        Refresh();
         LoginState.Instance.PopUpSubWindow(ui);
     }
 
