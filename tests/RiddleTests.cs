@@ -1,0 +1,132 @@
+using System;
+using Xunit;
+
+public class RiddleTests
+{
+    const string AllStars = "\"StageStars\": \"3,3,3,3,3,3,3,3,3\"";
+
+    /// <summary>Saved data of a player who has finished nine stages.</summary>
+    static string Player(string more = "")
+    {
+        return "{\"StageAvailableCount\": 10, \"FinishedStageCount\": 9" + more + "}";
+    }
+
+    /// <summary>The login pop-ups put away, then the first riddle picked from the HUD.</summary>
+    static string OpenFirstRiddle()
+    {
+        MapPopManager.ClearMapPopWindow();
+        LoginState.Instance.ClosePopUpWindow(false, true);
+        return TestGame.Run("tap UIHud/RiddleBtn", "show UIRiddleRetry", "tap UIRiddleRetry/Riddle1", "show UIRiddle");
+    }
+
+    [Fact]
+    public void TheHudOpensTheRiddleWithItsFirstSubLevelPlayable()
+    {
+        string dir = TestGame.NewDir();
+        TestGame.Save(dir, Player(", " + AllStars));
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            Assert.Contains("RiddleBoard", TestGame.Run("show UIHud"));
+            string shown = OpenFirstRiddle();
+            Assert.Contains("Name \"Riddle 1\"", shown);
+            Assert.DoesNotContain("Riddle2", shown);
+            Assert.Contains("HeadTitle \"Riddle 1\"", shown);
+            Assert.Contains("ProgressTxt \"27/27\"", shown);
+            Assert.Contains("Hint \"Play the three levels to open the box.\"", shown);
+            Assert.Contains("Stage1Btn [button]", shown);
+            Assert.Contains("Stage2Btn [button disabled]", shown);
+            Assert.Contains("Stage3Btn [button disabled]", shown);
+        });
+    }
+
+    [Fact]
+    public void TheOpenedBoxCountsDownAndGivesItsRewardsOnce()
+    {
+        string dir = TestGame.NewDir();
+        TestGame.Save(dir, Player(", " + AllStars + ", \"RiddleStars\": \"3,2,3\", \"RiddleProgress\": \"3\""));
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            Assert.Contains("Aim", TestGame.Run("show UIHud").Split("RiddleBoard")[0].Split("RiddleBtn")[1]);
+            OpenFirstRiddle();
+            string opening = TestGame.Run("tap UIRiddle/OpenBoxBtn", "show UIRiddle");
+            Assert.Contains("OpeningBoard", opening);
+            Assert.Matches("OpenBoxTimeTxt \"0:(10:00|09:5\\d)\"", opening);
+            // Ten minutes later.
+            DB.SetLong(RiddleManager.Key_Box_Open_Time + 1, DB.GetLong(RiddleManager.Key_Box_Open_Time + 1) - TimeSpan.FromMinutes(10).Ticks);
+            string ready = TestGame.Run("wait 0.1", "show UIRiddle");
+            Assert.Contains("GetBoard", ready);
+            Assert.Contains("Hint \"Collect your reward!\"", ready);
+            Assert.Contains("RewardTxt \"Gold x30\"", TestGame.Run("tap UIRiddle/GetRewardBtn", "show UIUnlockItem"));
+            Assert.Equal(RiddleManager.LevelState.COMPLETE, RiddleManager.Singleton.GetLevelState(1));
+            Assert.DoesNotContain("GetBoard", TestGame.Run("show UIRiddle"));
+            Assert.Empty(RiddleManager.Singleton.GetNextBoxRewards().Items);
+        });
+    }
+
+    [Fact]
+    public void WithoutHeartsASubLevelOpensNoMoreHearts()
+    {
+        string dir = TestGame.NewDir();
+        TestGame.Save(dir, Player(", \"HeartCount\": 0, \"HeartTime\": \"" + DateTime.UtcNow.Ticks + "\""));
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            OpenFirstRiddle();
+            TestGame.Run("tap UIRiddle/Stage1Btn");
+            Assert.True(UIWindowManager.Singleton.IsVisible<UINoMoreHearts>());
+            Assert.False(UIWindowManager.Singleton.IsVisible<UIStageInfo>());
+        });
+    }
+
+    [Fact]
+    public void CloseReturnsToTheMapWithItsHudItems()
+    {
+        string dir = TestGame.NewDir();
+        TestGame.Save(dir, Player());
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            OpenFirstRiddle();
+            Assert.Equal(TAppFlow.RiddleScreen, GlobalVars.CurAppFlow);
+            Assert.DoesNotContain("LeftMenu", TestGame.Run("wait 2", "show UIHud"));
+            TestGame.Run("tap UIRiddle/CloseBtn", "wait 2");
+            Assert.False(UIWindowManager.Singleton.IsVisible<UIRiddle>());
+            Assert.False(UIWindowManager.Singleton.IsVisible<UIRiddleBottom>());
+            Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+            Assert.Contains("LeftMenu", TestGame.Run("show UIHud"));
+        });
+    }
+
+    [Fact]
+    public void TheBoxStateFollowsProgressStarsAndTimer()
+    {
+        string dir = TestGame.NewDir();
+        // 24 stars on the stages and 2 in the riddle: 26 of the 27 that the first box asks for.
+        TestGame.Save(dir, Player(", \"StageStars\": \"3,3,3,3,3,3,2,2,2\", \"RiddleStars\": \"1,1,0\", \"RiddleProgress\": \"2,0,0\""));
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            RiddleManager riddles = RiddleManager.Singleton;
+            riddles.CurStageNum = 1;
+            Assert.Equal(RiddleManager.LevelState.LOCKED, riddles.GetLevelState(1));
+            LocalUser.Current.RiddleProgress[0] = 3;
+            Assert.Equal(RiddleManager.LevelState.LOCKED, riddles.GetLevelState(1));
+            Assert.False(riddles.OpenCurrentBox());
+            LocalUser.Current.RiddleStars[2] = 1;
+            Assert.Equal(27, riddles.GetTotalStar());
+            Assert.Equal(RiddleManager.LevelState.CAN_OPEN, riddles.GetLevelState(1));
+            Assert.True(riddles.HasAvailableBox());
+            Assert.True(riddles.OpenCurrentBox());
+            Assert.Equal(RiddleManager.LevelState.OPENING, riddles.GetLevelState(1));
+            Assert.False(riddles.HasAvailableBox());
+            Assert.Empty(riddles.GetNextBoxRewards().Items);
+            riddles.ReduceCurrentBoxTime(riddles.GetCountDownLeftTime());
+            Assert.Equal(RiddleManager.LevelState.CAN_GET, riddles.GetLevelState(1));
+            Assert.Equal(0, riddles.GetCountDownLeftTime());
+            // The third riddle has no box.
+            Assert.Equal(RiddleManager.LevelState.EMPTY, riddles.GetLevelState(3));
+        });
+    }
+}
