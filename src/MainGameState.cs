@@ -40,6 +40,8 @@ public class MainGameState : GameState
     {
         base.OnEnter();
         Instance = this;
+        FestivalManager.Instance.CloseFestivalMap();
+        UIWindowManager.Singleton.GetUIWindow<UIRiddle>().HideWindow();
         GlobalVars.CurStageNum = m_stage;
         GlobalVars.CurAppFlow = m_flow;
         GlobalVars.CurStageData = StageData.CreateStageData();
@@ -103,6 +105,21 @@ public class MainGameState : GameState
                 DB.SetInt("StageAvailableCount", user.StageAvailableCount);
                 DB.SetInt("NeedMoveHeadToNextStage", 1);
             }
+        }
+        if (FestivalManager.Instance.isFestivalMode)
+        {
+            if (won)
+            {
+                FestivalManager.Instance.CurrentActivity.LevelWin();
+            }
+            else
+            {
+                FestivalManager.Instance.LevelFail();
+            }
+        }
+        else if (won && m_flow == TAppFlow.GameMode_Riddle)
+        {
+            RiddleManager.Singleton.PassCurrentSubLevel(GameLogic.Singleton.GetStar(), GameLogic.Singleton.GetProgress());
         }
     }
 
@@ -299,8 +316,18 @@ public class MainGameState : GameState
         map.RefreshRank();
     }
 
+    /// <summary>Leaves for the map: a festival stage for the festival map, a riddle sub-level for its riddle screen.</summary>
     public override void BackToMap()
     {
+        if (FestivalManager.Instance.isFestivalMode)
+        {
+            FestivalManager.Instance.ShowFestivalMap();
+            return;
+        }
         BaseApplication.BaseSingleton.ChangeState(new LoginState());
+        if (m_flow == TAppFlow.GameMode_Riddle)
+        {
+            UIWindowManager.Singleton.GetUIWindow<UIRiddle>().ShowWindow();
+        }
     }
 }

@@ -145,4 +145,89 @@ public class FestivalTests
             Assert.True(UIWindowManager.Singleton.IsVisible<UIStore>());
         });
     }
+
+    /// <summary>Plays the current festival stage from the map until it ends: won with the retry window, or lost with the end window.</summary>
+    static void PlayFestivalStage()
+    {
+        UnityEngine.Random.InitState(7);
+        TestGame.Run("tap UIHalloweenMap/PlayBtn", "tap UIStageInfo/PlayBtn");
+        Assert.IsType<MainGameState>(Match3Application.Singleton.mCurGameState);
+        Assert.False(UIWindowManager.Singleton.IsVisible<UIHalloweenMap>());
+        for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
+        {
+            Assert.True(moves < 20);
+            TestGame.Run("tap Board");
+        }
+        TestGame.Run("wait 6");
+    }
+
+    [Fact]
+    public void AWonFestivalStageMovesOnAndGivesItsRewardALostOneSpendsEnergyAndGoesBack()
+    {
+        string dir = TestGame.NewDir();
+        TestGame.Save(dir, Player(10, ", \"Key_Festival_Finished_StageHalloween\": 4"));
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            CloseLoginPopUps();
+            TestGame.Run("tap UIHud/HalloweenBtn", "wait 1");
+            PlayFestivalStage();
+            Assert.Equal(5, GlobalVars.CurStageNum);
+            TestGame.Run("tap UIRetry/NextBtn", "wait 1");
+            string map = TestGame.Run("show UIHalloweenMap");
+            Assert.Contains("ProgressTxt \"5/10\"", map);
+            Assert.Matches("Stage1 sprite=festival_stage_current\n +Num \"6\"", map);
+            Assert.Contains("RewardTxt \"Gold x50\"", TestGame.Run("show UIUnlockItem"));
+            Assert.Equal(9, LocalUser.Current.FinishedStageCount);
+            // Stage 9 is lost: one energy goes and progress falls back to the checkpoint at 5.
+            FestivalManager.Instance.CurrentActivity.FinishedStageId = 8;
+            FestivalManager.Instance.CurrentActivity.currentStageId = 9;
+            TestGame.Run("tap UIUnlockItem/CloseBtn", "tap UIHalloweenMap/CloseBtn", "tap UIHud/HalloweenBtn", "wait 1");
+            PlayFestivalStage();
+            Assert.True(UIWindowManager.Singleton.IsVisible<UIGameEnd>());
+            TestGame.Run("tap UIGameEnd/GiveUpBtn", "wait 1.5");
+            map = TestGame.Run("show UIHalloweenMap");
+            Assert.Contains("EnergyTxt \"4/5\"", map);
+            Assert.Contains("ProgressTxt \"5/10\"", map);
+        });
+    }
+
+    [Fact]
+    public void TheLastStageStartsOverAndEndsThePushAndALossFallsBackByEachFestivalsRule()
+    {
+        string dir = TestGame.NewDir();
+        TestGame.Save(dir, Player(10));
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            FestivalActivity halloween = FestivalManager.Instance.halloweenActivity;
+            halloween.FinishedStageId = 3;
+            halloween.LevelFail();
+            Assert.Equal(0, halloween.FinishedStageId);
+            halloween.FinishedStageId = 7;
+            halloween.LevelFail();
+            Assert.Equal(6, halloween.currentStageId);
+            FestivalActivity christmas = FestivalManager.Instance.christmasActivity;
+            christmas.FinishedStageId = 7;
+            christmas.LevelFail();
+            Assert.Equal(1, christmas.currentStageId);
+            Assert.Equal(4, christmas.energy.EnergyCount);
+            halloween.FinishedStageId = 9;
+            halloween.currentStageId = 10;
+            Assert.False(halloween.IsGetAllReward());
+            halloween.LevelWin();
+            Assert.Equal("Gold", halloween.wonRewards[0].Type.ToString());
+            Assert.Equal(100, halloween.wonRewards[0].Value);
+            Assert.Equal(0, halloween.FinishedStageId);
+            Assert.Equal(1, halloween.currentStageId);
+            Assert.True(halloween.IsGetAllReward());
+            TestGame.Run("quit");
+        });
+        Fresh.Run(() =>
+        {
+            TestGame.Start(dir);
+            Assert.True(FestivalManager.Instance.halloweenActivity.IsActive);
+            Assert.DoesNotContain(MapPopManager.InMapNeedPopWindowList, w => w is UIHalloweenPush);
+        });
+    }
 }

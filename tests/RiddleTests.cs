@@ -41,19 +41,42 @@ public class RiddleTests
     }
 
     [Fact]
-    public void TheOpenedBoxCountsDownAndGivesItsRewardsOnce()
+    public void WonSubLevelsOpenTheNextThenTheBoxCountsDownAndGivesItsRewardsOnce()
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(", " + AllStars + ", \"RiddleStars\": \"3,2,3\", \"RiddleProgress\": \"3\""));
+        TestGame.Save(dir, Player(", " + AllStars));
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
-            Assert.Contains("Aim", TestGame.Run("show UIHud").Split("RiddleBoard")[0].Split("RiddleBtn")[1]);
             OpenFirstRiddle();
+            UnityEngine.Random.InitState(7);
+            for (int sub = 1; sub <= 3; sub++)
+            {
+                TestGame.Run("tap UIRiddle/Stage" + sub + "Btn", "tap UIStageInfo/PlayBtn");
+                Assert.Equal(TAppFlow.GameMode_Riddle, GlobalVars.CurAppFlow);
+                Assert.Equal(sub + 1, GlobalVars.CurStageNum);
+                Assert.False(UIWindowManager.Singleton.IsVisible<UIRiddle>());
+                for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
+                {
+                    Assert.True(moves < 20);
+                    TestGame.Run("tap Board");
+                }
+                TestGame.Run("wait 6", "tap UIRetry/NextBtn", "wait 2");
+                Assert.True(UIWindowManager.Singleton.IsVisible<UIRiddle>());
+                Assert.Equal(sub, LocalUser.Current.RiddleProgress[0]);
+                Assert.True(RiddleManager.Singleton.GetCurStageStar(sub) > 0);
+                string shown = TestGame.Run("show UIRiddle");
+                Assert.Matches("Passed" + sub + " \\[button\\]", shown);
+                if (sub < 3)
+                {
+                    Assert.Contains("Stage" + (sub + 1) + "Btn [button]", shown);
+                }
+            }
+            Assert.Equal(9, LocalUser.Current.FinishedStageCount);
             string opening = TestGame.Run("tap UIRiddle/OpenBoxBtn", "show UIRiddle");
             Assert.Contains("OpeningBoard", opening);
             Assert.Matches("OpenBoxTimeTxt \"0:(10:00|09:5\\d)\"", opening);
-            // Ten minutes later.
+            // Ten minutes later the board turns to the reward.
             DB.SetLong(RiddleManager.Key_Box_Open_Time + 1, DB.GetLong(RiddleManager.Key_Box_Open_Time + 1) - TimeSpan.FromMinutes(10).Ticks);
             string ready = TestGame.Run("wait 0.1", "show UIRiddle");
             Assert.Contains("GetBoard", ready);
