@@ -106,6 +106,10 @@ public class MainGameState : GameState
                 DB.SetInt("NeedMoveHeadToNextStage", 1);
             }
         }
+        if (IsNormalStage())
+        {
+            LoginState.QueueStagePops(won);
+        }
         if (FestivalManager.Instance.isFestivalMode)
         {
             if (won)
