@@ -40,6 +40,8 @@ public class MainGameState : GameState
     {
         base.OnEnter();
         Instance = this;
+        FestivalManager.Instance.CloseFestivalMap();
+        UIWindowManager.Singleton.GetUIWindow<UIRiddle>().HideWindow();
         GlobalVars.CurStageNum = m_stage;
         GlobalVars.CurAppFlow = m_flow;
         GlobalVars.CurStageData = StageData.CreateStageData();
@@ -91,6 +93,15 @@ public class MainGameState : GameState
     /// </summary>
     void AfterStage(bool won)
     {
+        if (won)
+        {
+            CollectionManager.Instance.AddCollectCount();
+            ChasingManager.Instance.ChangeStateWhenWin(m_stage);
+        }
+        else
+        {
+            CollectionManager.Instance.ClearTempCollect();
+        }
         LocalUser user = LocalUser.Current;
         if (won && IsNormalStage() && m_stage == user.StageAvailableCount && user.FinishedStageCount < m_stage)
         {
@@ -107,6 +118,21 @@ public class MainGameState : GameState
         if (IsNormalStage())
         {
             LoginState.QueueStagePops(won);
+        }
+        if (FestivalManager.Instance.isFestivalMode)
+        {
+            if (won)
+            {
+                FestivalManager.Instance.CurrentActivity.LevelWin();
+            }
+            else
+            {
+                FestivalManager.Instance.LevelFail();
+            }
+        }
+        else if (won && m_flow == TAppFlow.GameMode_Riddle)
+        {
+            RiddleManager.Singleton.PassCurrentSubLevel(GameLogic.Singleton.GetStar(), GameLogic.Singleton.GetProgress());
         }
     }
 
@@ -207,6 +233,7 @@ public class MainGameState : GameState
         if (m_flow == TAppFlow.GameMode_Challenge)
         {
             ChallengeManager.CurrChallengeProgress++;
+            MissionManager.Instance.AddProgress(MissionManager.MissionType.Challenge, 1);
         }
         if (!IsNormalStage())
         {
@@ -215,6 +242,8 @@ public class MainGameState : GameState
         LocalUser user = LocalUser.Current;
         int index = m_stage - 1;
         int stars = GameLogic.Singleton.GetStar();
+        MissionManager.Instance.AddProgress(MissionManager.MissionType.WinStage, 1);
+        MissionManager.Instance.AddProgress(MissionManager.MissionType.Star, stars);
         if (stars > user.StageStars[index])
         {
             user.StageStars[index] = stars;
@@ -303,8 +332,18 @@ public class MainGameState : GameState
         map.RefreshRank();
     }
 
+    /// <summary>Leaves for the map: a festival stage for the festival map, a riddle sub-level for its riddle screen.</summary>
     public override void BackToMap()
     {
+        if (FestivalManager.Instance.isFestivalMode)
+        {
+            FestivalManager.Instance.ShowFestivalMap();
+            return;
+        }
         BaseApplication.BaseSingleton.ChangeState(new LoginState());
+        if (m_flow == TAppFlow.GameMode_Riddle)
+        {
+            UIWindowManager.Singleton.GetUIWindow<UIRiddle>().ShowWindow();
+        }
     }
 }
