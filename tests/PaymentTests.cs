@@ -80,6 +80,10 @@ public class PaymentTests
             string store = TestGame.Run("show UIStore");
             Assert.Contains("Coins \"550\"", store);
             Assert.Contains("Price \"$4.99\"", store);
+            TestGame.Run("tap UIStore/CloseBtn");
+            GameEnviroment.Instance.HideStore = 1;
+            TestGame.Run("tap UIHud/AddCoinBtn");
+            Assert.Contains("The store is closed.", Message());
         });
         Fresh.Run(() =>
         {
@@ -88,6 +92,10 @@ public class PaymentTests
             TestGame.Run("tap UIActivity/OKBtn");
             Assert.Contains("The store is closed.", Message());
             Assert.False(UIWindowManager.Singleton.GetUIWindow<UIStore>().Visible);
+            GameEnviroment.Instance.HideStore = 0;
+            TestGame.Run("tap UIMessageBox/OkBtn", "tap UIHud/AddCoinBtn");
+            Assert.Equal("UIStore", PaymentManager.GetInstance().CartType);
+            Assert.True(UIWindowManager.Singleton.GetUIWindow<UIStore>().Visible);
         });
     }
 
