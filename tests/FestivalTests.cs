@@ -182,7 +182,9 @@ public class FestivalTests
             // Stage 9 is lost: one energy goes and progress falls back to the checkpoint at 5.
             FestivalManager.Instance.CurrentActivity.FinishedStageId = 8;
             FestivalManager.Instance.CurrentActivity.currentStageId = 9;
-            TestGame.Run("tap UIUnlockItem/CloseBtn", "tap UIHalloweenMap/CloseBtn", "tap UIHud/HalloweenBtn", "wait 1");
+            TestGame.Run("tap UIUnlockItem/OKBtn", "wait 3");
+            Assert.Equal(50, LocalUser.Current.Coins);
+            TestGame.Run("tap UIHalloweenMap/CloseBtn", "tap UIHud/HalloweenBtn", "wait 1");
             PlayFestivalStage();
             Assert.True(UIWindowManager.Singleton.IsVisible<UIGameEnd>());
             TestGame.Run("tap UIGameEnd/GiveUpBtn", "wait 1.5");

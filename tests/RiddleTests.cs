@@ -84,7 +84,11 @@ public class RiddleTests
             Assert.Contains("RewardTxt \"Gold x30\"", TestGame.Run("tap UIRiddle/GetRewardBtn", "show UIUnlockItem"));
             Assert.Equal(RiddleManager.LevelState.COMPLETE, RiddleManager.Singleton.GetLevelState(1));
             Assert.DoesNotContain("GetBoard", TestGame.Run("show UIRiddle"));
-            Assert.Empty(RiddleManager.Singleton.GetNextBoxRewards().Items);
+            TestGame.Run("tap UIUnlockItem/OKBtn", "wait 3");
+            Assert.Equal(30, LocalUser.Current.Coins);
+            Assert.Contains("RewardTxt \"\"", TestGame.Run("tap UIRiddle/GetRewardBtn", "show UIUnlockItem"));
+            TestGame.Run("tap UIUnlockItem/OKBtn", "wait 3");
+            Assert.Equal(30, LocalUser.Current.Coins);
         });
     }
 
