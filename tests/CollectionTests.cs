@@ -93,7 +93,10 @@ public class CollectionTests
             Assert.Contains("ClaimBtn [button disabled]", info);
 
             manager.CollectCount = 100;
-            TestGame.Run("tap UIHud/CollectionBtn", "tap UICollectionInfo/ClaimBtn", "tap UICollectionInfo/ClaimBtn");
+            TestGame.Run("tap UICollectionInfo/CloseBtn");
+            manager.LoginPush();
+            Assert.True(Reach<UICollectionInfo>());
+            TestGame.Run("tap UICollectionInfo/ClaimBtn", "tap UICollectionInfo/ClaimBtn");
             Assert.Equal(600, LocalUser.Current.Coins);
             Assert.Equal(2, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_AddEatColor));
             Assert.True(HeartManager.IsFreeHeart());
