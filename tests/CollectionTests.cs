@@ -92,6 +92,11 @@ public class CollectionTests
             Assert.Contains("LabelProgress \"25/50\"", info);
             Assert.Contains("ClaimBtn [button disabled]", info);
 
+            // Back on the map (as after a stage), the HUD shows the board of the event that opened meanwhile.
+            HudManager.Instance.JustShowMainMenu();
+            TestGame.Run("wait 0.1");
+            HudManager.Instance.ShowMapItems();
+            TestGame.Run("wait 0.1");
             manager.CollectCount = 100;
             TestGame.Run("tap UIHud/CollectionBtn", "tap UICollectionInfo/ClaimBtn", "tap UICollectionInfo/ClaimBtn");
             Assert.Equal(600, LocalUser.Current.Coins);

@@ -180,6 +180,18 @@ public class HudTests
             Assert.True(Shown<UISocial>());
             open("HalloweenBtn");
             Assert.True(Shown<UIHalloweenMap>());
+
+            // Christmas in place of Halloween, and the weekly collection moved to today: their boards come with the next refresh.
+            GameEnviroment.Instance.OpenChristmas = true;
+            CollectionManager.Instance.infos.ForEach(info => info.openDayOfWeek = ((int)DateTime.Now.DayOfWeek + 6) % 7 + 1);
+            HudManager.Instance.JustShowMainMenu();
+            TestGame.Run("wait 0.1");
+            HudManager.Instance.ShowMapItems();
+            string hud = TestGame.Run("wait 0.1", "show UIHud");
+            Assert.DoesNotContain("HalloweenBoard", hud);
+            Assert.Equal(typeof(UICollectionInfo), open("CollectionBtn"));
+            open("ChristmasBtn");
+            Assert.True(Shown<UIChristmasMap>());
         });
     }
 
