@@ -39,10 +39,6 @@ public class ActivityManager
     public ActivityManager()
     {
         Singleton = this;
-        // The wheel's art that its code expects and the placeholder prefab lacks: the prize's buttons in its board.
-        UnityEngine.Transform art = UnityEngine.Resources.Load<UnityEngine.GameObject>("UI/UIActivityDraw").transform;
-        art.Find("RewardTrans/GetBtn");
-        art.Find("RewardTrans/SellBtn");
         ConfigOperator config = new ConfigOperator();
         // Columns: start, end, gold board (0/1), reward, sell price, weight, coin-draw weight.
         m_drawRows = config.ReadTextTable(ResourceManager.Singleton.LoadTextFile("LuckyDraw"), Separators);

@@ -19,7 +19,7 @@ public class LoginState : State
         {
             MapUI.Create();
             new CookyMapController();
-            SceneLayout.Load("UIHud", "HudLayout");
+            SceneLayout.Load(GameObject.Find("UIHud").transform, "UIHud");
             new CookyHudManager();
         }
         HudManager.Instance.ShowMapItems();

@@ -47,15 +47,6 @@ public class MainGameState : GameState
         GlobalVars.CurStageData = StageData.CreateStageData();
         GlobalVars.CurStageData.LoadCurrentStage();
         new GameLogic(GlobalVars.CurStageData);
-        // The end windows' art that their code expects and the placeholder prefabs lack: a label in
-        // each video button, the buy-1 and get-new buttons in their boards, the ad-discount hint hidden.
-        Transform art = Resources.Load<GameObject>("UI/UIGameEnd").transform;
-        art.Find("NormalBoard/PlayOnWithRewardedVideo/CountDown").GetComponent<UILabel>();
-        art.Find("Buy1Board/PlayOnWithBuy1");
-        art.Find("Buy1Board/Buy1Price");
-        art.Find("WatchVideoHintBoard").gameObject.SetActive(false);
-        Resources.Load<GameObject>("UI/UIDevilRewards").transform.Find("DoubleBtn/Label").GetComponent<UILabel>();
-        Resources.Load<GameObject>("UI/UIPiggyEffect").transform.Find("GetNewBoard/GetNewBtn");
         GameArea = new GameObject("Board");
         GameArea.AddComponent<UILabel>();
         GameArea.AddComponent<Animation>();

@@ -46,8 +46,6 @@ public class MissionManager
     public MissionManager()
     {
         Instance = this;
-        // The daily-rewards art that its code expects and the placeholder prefab lacks: a label in the video button.
-        UnityEngine.Resources.Load<UnityEngine.GameObject>("UI/UIDailyRewards").transform.Find("WatchVideo/Label").GetComponent<UILabel>();
         // Columns, tab-separated: id, type, target, reward, jump, icon, title, content, description.
         string text = ResourceManager.Singleton.LoadTextFile("Missions");
         foreach (string[] row in new ConfigOperator().ReadTextTable(text, new string[] { "\t" }))

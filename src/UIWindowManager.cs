@@ -22,6 +22,7 @@ public class UIWindowManager
     public static UIWindowManager Singleton;
 
     Dictionary<string, UIWindow> m_windows = new Dictionary<string, UIWindow>();
+    HashSet<string> m_laidOut = new HashSet<string>();
     Dictionary<UIWindow.WindowCamera, Camera> m_cameras = new Dictionary<UIWindow.WindowCamera, Camera>();
 
     public UIWindowManager()
@@ -57,6 +58,11 @@ public class UIWindowManager
         }
         T window = new T();
         GameObject prefab = Resources.Load("UI/" + name) as GameObject;
+        if (!m_laidOut.Contains(name))
+        {
+            m_laidOut.Add(name);
+            SceneLayout.Load(prefab.transform, name);
+        }
         window.mUIObject = UnityEngine.Object.Instantiate(prefab);
         window.mUIObject.name = name;
         window.mUIObject.SetActive(false);
