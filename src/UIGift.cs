@@ -48,6 +48,7 @@ public class UIGift : UIWindow
         bool video = gift.PayIndex == -1;
         m_price.gameObject.SetActive(!video);
         m_videosLeft.gameObject.SetActive(video);
+        m_videoCD.gameObject.SetActive(video);
         if (!video)
         {
             m_price.text = "$" + PaymentManager.GetInstance().GetPaymentItemByIndex(gift.PayIndex).GetDefaultSubItem().PriceStr;
