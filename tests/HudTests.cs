@@ -172,7 +172,8 @@ public class HudTests
             Assert.Equal(typeof(UIActivityDraw), open("LuckyDrawBtn"));
             Assert.Equal(typeof(UIGift), open("GiftBagBtn"));
             Assert.Equal(typeof(UIPiggyInfo), open("PiggyBtn"));
-            Assert.Equal(typeof(UIChasingInfo), open("ChasingBtn"));
+            // The chase runs Monday to Thursday within its dates; on other days its board is hidden.
+            Assert.Equal(ChasingManager.Instance.isActive ? typeof(UIChasingInfo) : null, open("ChasingBtn"));
             Assert.Equal(typeof(UISubscribe), open("SubscribeBtn"));
             Assert.Equal(typeof(UIRiddleRetry), open("RiddleBtn"));
             Assert.Equal(typeof(UIChallengeMap), open("ChallengeBtn"));
