@@ -210,9 +210,9 @@ public class MapPopManager
             if (LocalUser.Current.StageAvailableCount > 1)
             {
                 int totalDays = 0;
-                // When a daily reward is claimable, the gift offer is skipped so the two do not
-                // compete.
-                if (GameEnviroment.Instance.OpenGift && !LocalUser.Current.CanGetDailyReward(out totalDays))
+                // When a daily reward is claimable (past its open stage), the gift offer is skipped
+                // so the two do not compete.
+                if (GameEnviroment.Instance.OpenGift && !(LocalUser.Current.StageAvailableCount >= CapsConfig.Instance.OpenDailyRewardsStageNum && LocalUser.Current.CanGetDailyReward(out totalDays)))
                 {
                     GiftBagManager.Instance.PopGift(popPos, () =>
                     {

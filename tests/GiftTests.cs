@@ -7,11 +7,11 @@ public class GiftTests
 {
     static readonly int Today = DateTime.Now.Year % 100 * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
 
-    /// <summary>A player past stage 1 who took today's daily reward (or not), with keys added before the start.</summary>
-    static string Player(bool dailyTaken = true, string keys = "")
+    /// <summary>A player at stage (past stage 1) who took today's daily reward (or not), with keys added before the start.</summary>
+    static string Player(bool dailyTaken = true, string keys = "", int stage = 2)
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\": 2, \"FinishedStageCount\": 1, \"DailyGetRewardDay\": " + (dailyTaken ? Today : 0) + keys + "}");
+        TestGame.Save(dir, "{\"StageAvailableCount\": " + stage + ", \"FinishedStageCount\": " + (stage - 1) + ", \"DailyGetRewardDay\": " + (dailyTaken ? Today : 0) + keys + "}");
         return dir;
     }
 
@@ -49,17 +49,19 @@ public class GiftTests
     [Fact]
     public void TheOfferComesAtLoginAfterTheDailyRewardAndTheHudReopensIt()
     {
-        string due = Player(false);
+        // Past the daily reward's open stage, a due daily reward keeps the offer away.
+        string due = Player(false, "", 3);
         Fresh.Run(() =>
         {
             TestGame.Start(due);
             Assert.False(GiftComesUp());
             Assert.Equal(GiftBagManager.PopPos.Home, UIGift.popPos);
         });
-        string taken = Player();
+        // Below it, the offer comes.
+        string early = Player(false);
         Fresh.Run(() =>
         {
-            TestGame.Start(taken);
+            TestGame.Start(early);
             Assert.True(GiftComesUp());
             string gift = TestGame.Run("show UIGift");
             Assert.Matches("TimeLeft \"23:5", gift);
