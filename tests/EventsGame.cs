@@ -1,3 +1,4 @@
+using static TestGame;
 using UnityEngine;
 
 /// <summary>What the event tests share: a player's start, the login pop-ups and a played stage.</summary>
@@ -11,10 +12,6 @@ public static class EventsGame
         TestGame.Start(dir);
     }
 
-    public static bool Visible<T>() where T : UIWindow
-    {
-        return UIWindowManager.Singleton.IsVisible<T>();
-    }
 
     /// <summary>Closes the login pop-ups that come before T until T comes; false when it does not.</summary>
     public static bool Reach<T>() where T : UIWindow

@@ -1,5 +1,6 @@
 using System;
 using Xunit;
+using static TestGame;
 
 public class FestivalTests
 {
@@ -7,13 +8,6 @@ public class FestivalTests
     static string Player(int stage, string more = "")
     {
         return "{\"StageAvailableCount\": " + stage + ", \"FinishedStageCount\": " + (stage - 1) + more + "}";
-    }
-
-    /// <summary>The login pop-ups put away, as a player who has closed them.</summary>
-    static void CloseLoginPopUps()
-    {
-        MapPopManager.ClearMapPopWindow();
-        LoginState.Instance.ClosePopUpWindow(false, true);
     }
 
     [Fact]
@@ -28,7 +22,7 @@ public class FestivalTests
             Assert.Contains("HalloweenBoard", hud);
             Assert.Matches("HalloweenTime \"(\\d+Days|\\d\\d:\\d\\d:\\d\\d)\"", hud);
             Assert.Contains(MapPopManager.InMapNeedPopWindowList, w => w is UIHalloweenPush);
-            CloseLoginPopUps();
+            ClosePopUps();
             TestGame.Run("tap UIHud/HalloweenBtn", "wait 1");
             string map = TestGame.Run("show UIHalloweenMap");
             Assert.Contains("Stage1 sprite=festival_stage_current", map);
@@ -37,7 +31,7 @@ public class FestivalTests
             Assert.Contains("ProgressTxt \"0/10\"", map);
             Assert.True(FestivalManager.Instance.isFestivalMode);
             TestGame.Run("tap UIHalloweenMap/CloseBtn");
-            Assert.False(UIWindowManager.Singleton.IsVisible<UIHalloweenMap>());
+            Assert.False(Visible<UIHalloweenMap>());
             Assert.False(FestivalManager.Instance.isFestivalMode);
         });
     }
@@ -83,9 +77,9 @@ public class FestivalTests
             Assert.NotNull(FestivalManager.Instance);
             Assert.NotSame(before, FestivalManager.Instance);
             Assert.True(FestivalManager.Instance.halloweenActivity.IsActive);
-            CloseLoginPopUps();
+            ClosePopUps();
             TestGame.Run("tap UIHud/HalloweenBtn", "wait 1");
-            Assert.True(UIWindowManager.Singleton.IsVisible<UIHalloweenMap>());
+            Assert.True(Visible<UIHalloweenMap>());
         });
     }
 
@@ -126,7 +120,7 @@ public class FestivalTests
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
-            CloseLoginPopUps();
+            ClosePopUps();
             FestivalManager.Instance.ShowFestivalMap();
             TestGame.Run("wait 1");
             Assert.Contains("PlayBtn [button disabled]", TestGame.Run("show UIHalloweenMap"));
@@ -142,7 +136,7 @@ public class FestivalTests
             Assert.Equal(10, DB.GetInt("Coins"));
             TestGame.Run("tap UIHalloweenMap/BuyEnergyBtn");
             Assert.Equal(2, energy.EnergyCount);
-            Assert.True(UIWindowManager.Singleton.IsVisible<UIStore>());
+            Assert.True(Visible<UIStore>());
         });
     }
 
@@ -152,7 +146,7 @@ public class FestivalTests
         UnityEngine.Random.InitState(7);
         TestGame.Run("tap UIHalloweenMap/PlayBtn", "tap UIStageInfo/PlayBtn");
         Assert.IsType<MainGameState>(Match3Application.Singleton.mCurGameState);
-        Assert.False(UIWindowManager.Singleton.IsVisible<UIHalloweenMap>());
+        Assert.False(Visible<UIHalloweenMap>());
         for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
         {
             Assert.True(moves < 20);
@@ -169,7 +163,7 @@ public class FestivalTests
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
-            CloseLoginPopUps();
+            ClosePopUps();
             TestGame.Run("tap UIHud/HalloweenBtn", "wait 1");
             PlayFestivalStage();
             Assert.Equal(5, GlobalVars.CurStageNum);
@@ -186,7 +180,7 @@ public class FestivalTests
             Assert.Equal(50, LocalUser.Current.Coins);
             TestGame.Run("tap UIHalloweenMap/CloseBtn", "tap UIHud/HalloweenBtn", "wait 1");
             PlayFestivalStage();
-            Assert.True(UIWindowManager.Singleton.IsVisible<UIGameEnd>());
+            Assert.True(Visible<UIGameEnd>());
             TestGame.Run("tap UIGameEnd/GiveUpBtn", "wait 1.5");
             map = TestGame.Run("show UIHalloweenMap");
             Assert.Contains("EnergyTxt \"4/5\"", map);

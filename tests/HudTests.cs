@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static TestGame;
 
 /// <summary>Issue 5: the HUD's counters, boards, menu and buttons, as a player taps them.</summary>
 public class HudTests
@@ -14,15 +15,10 @@ public class HudTests
         string dir = TestGame.NewDir();
         TestGame.Save(dir, keys);
         TestGame.Start(dir);
-        MapPopManager.ClearMapPopWindow();
-        LoginState.Instance.ClosePopUpWindow(false, true);
+        ClosePopUps();
         TestGame.Run("wait 1");
     }
 
-    static bool Shown<T>() where T : UIWindow
-    {
-        return UIWindowManager.Singleton.IsVisible<T>();
-    }
 
     static T Part<T>(string path)
     {
@@ -65,7 +61,7 @@ public class HudTests
             Assert.Matches("LuckyDrawBoard\n.*\n.*\n +Count \"[1-9]\"", hud);
             Assert.Contains("TotalStarTxt \"8/147\"", hud);
             TestGame.Run("tap UIHud/DailyRewardBtn");
-            Assert.True(Shown<UIDailyRewards>());
+            Assert.True(Visible<UIDailyRewards>());
         });
     }
 
@@ -76,23 +72,22 @@ public class HudTests
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
-            MapPopManager.ClearMapPopWindow();
-            LoginState.Instance.ClosePopUpWindow(false, true);
+            ClosePopUps();
             Assert.DoesNotContain("BagBtn", TestGame.Run("show UIHud"));
             TestGame.Run("tap UIHud/MainBtn", "wait 1");
             Assert.Contains("ArchivementBtn [button]", TestGame.Run("show UIHud"));
             TestGame.Run("tap UIHud/BagBtn");
-            Assert.True(Shown<UIBaggage>());
+            Assert.True(Visible<UIBaggage>());
             TestGame.Run("tap UIHud/SettingBtn");
-            Assert.True(Shown<UISetting>());
+            Assert.True(Visible<UISetting>());
             TestGame.Run("tap UIHud/ArchivementBtn");
-            Assert.True(Shown<UIArchivement>());
+            Assert.True(Visible<UIArchivement>());
             TestGame.Run("tap UIHud/MapBtn");
-            Assert.True(Shown<UIBlockerSelector>());
+            Assert.True(Visible<UIBlockerSelector>());
             TestGame.Run("tap UIHud/MyInfoBtn");
-            Assert.True(Shown<UIUserInfo>());
+            Assert.True(Visible<UIUserInfo>());
             TestGame.Run("tap UIHud/OutBtn");
-            Assert.True(Shown<UIQuitConfirm>());
+            Assert.True(Visible<UIQuitConfirm>());
             LoginState.Instance.ClosePopUpWindow(false, true);
 
             TestGame.Run("tap Map3D/Stage1", "tap UIStageInfo/PlayBtn", "wait 1", "tap UIHud/MainBtn", "wait 1");
@@ -102,7 +97,7 @@ public class HudTests
             Assert.Contains("MusicBtn [button] sprite=OptionMusic_Close", hud);
             Assert.Contains("SoundBtn [button] sprite=OptionSound_Close", hud);
             TestGame.Run("tap UIHud/HelpBtn");
-            Assert.True(Shown<UIHowToPlay>());
+            Assert.True(Visible<UIHowToPlay>());
             TestGame.Run("quit");
         });
         Fresh.Run(() =>
@@ -120,18 +115,18 @@ public class HudTests
         {
             StartQuiet("{}");
             TestGame.Run("tap UIHud/AddHeartBtn");
-            Assert.False(Shown<UINoMoreHearts>());
+            Assert.False(Visible<UINoMoreHearts>());
             Assert.True(Part<TweenColor>("HeartMax").enabled);
             HeartManager.HeartCount = 4;
             TestGame.Run("tap UIHud/AddHeartBtn");
-            Assert.True(Shown<UINoMoreHearts>());
+            Assert.True(Visible<UINoMoreHearts>());
             LoginState.Instance.ClosePopUpWindow();
             TestGame.Run("tap UIHud/AddCoinBtn");
             Assert.Contains("CoinTab", TestGame.Run("show UIStore"));
             LoginState.Instance.ClosePopUpWindow();
             GameEnviroment.Instance.HideStore = 1;
             TestGame.Run("tap UIHud/AddCoinBtn");
-            Assert.False(Shown<UIStore>());
+            Assert.False(Visible<UIStore>());
             Assert.Contains("MsgTxt \"The store is closed.\"", TestGame.Run("show UIMessageBox"));
         });
     }
@@ -178,9 +173,9 @@ public class HudTests
             Assert.Equal(typeof(UIRiddleRetry), open("RiddleBtn"));
             Assert.Equal(typeof(UIChallengeMap), open("ChallengeBtn"));
             open("SocialBtn");
-            Assert.True(Shown<UISocial>());
+            Assert.True(Visible<UISocial>());
             open("HalloweenBtn");
-            Assert.True(Shown<UIHalloweenMap>());
+            Assert.True(Visible<UIHalloweenMap>());
 
             // Christmas in place of Halloween, and the weekly collection moved to today: their boards come with the next refresh.
             GameEnviroment.Instance.OpenChristmas = true;
@@ -192,7 +187,7 @@ public class HudTests
             Assert.DoesNotContain("HalloweenBoard", hud);
             Assert.Equal(typeof(UICollectionInfo), open("CollectionBtn"));
             open("ChristmasBtn");
-            Assert.True(Shown<UIChristmasMap>());
+            Assert.True(Visible<UIChristmasMap>());
         });
     }
 

@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>Playing a stage from the map and its end (issue 6). The board's colours come from a seeded Random.</summary>
 public class LevelTests
@@ -31,10 +32,6 @@ public class LevelTests
         Assert.Empty(Debug.Exceptions);
     }
 
-    static bool Visible<T>() where T : UIWindow
-    {
-        return UIWindowManager.Singleton.IsVisible<T>();
-    }
 
     static string Show(string root)
     {

@@ -1,5 +1,6 @@
 using System;
 using Xunit;
+using static TestGame;
 
 public class RiddleTests
 {
@@ -14,8 +15,7 @@ public class RiddleTests
     /// <summary>The login pop-ups put away, then the first riddle picked from the HUD.</summary>
     static string OpenFirstRiddle()
     {
-        MapPopManager.ClearMapPopWindow();
-        LoginState.Instance.ClosePopUpWindow(false, true);
+        ClosePopUps();
         return TestGame.Run("tap UIHud/RiddleBtn", "show UIRiddleRetry", "tap UIRiddleRetry/Riddle1", "show UIRiddle");
     }
 
@@ -55,14 +55,14 @@ public class RiddleTests
                 TestGame.Run("tap UIRiddle/Stage" + sub + "Btn", "tap UIStageInfo/PlayBtn");
                 Assert.Equal(TAppFlow.GameMode_Riddle, GlobalVars.CurAppFlow);
                 Assert.Equal(sub + 1, GlobalVars.CurStageNum);
-                Assert.False(UIWindowManager.Singleton.IsVisible<UIRiddle>());
+                Assert.False(Visible<UIRiddle>());
                 for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
                 {
                     Assert.True(moves < 20);
                     TestGame.Run("tap Board");
                 }
                 TestGame.Run("wait 6", "tap UIRetry/NextBtn", "wait 2");
-                Assert.True(UIWindowManager.Singleton.IsVisible<UIRiddle>());
+                Assert.True(Visible<UIRiddle>());
                 Assert.Equal(sub, LocalUser.Current.RiddleProgress[0]);
                 Assert.True(RiddleManager.Singleton.GetCurStageStar(sub) > 0);
                 string shown = TestGame.Run("show UIRiddle");
@@ -102,8 +102,8 @@ public class RiddleTests
             TestGame.Start(dir);
             OpenFirstRiddle();
             TestGame.Run("tap UIRiddle/Stage1Btn");
-            Assert.True(UIWindowManager.Singleton.IsVisible<UINoMoreHearts>());
-            Assert.False(UIWindowManager.Singleton.IsVisible<UIStageInfo>());
+            Assert.True(Visible<UINoMoreHearts>());
+            Assert.False(Visible<UIStageInfo>());
         });
     }
 
@@ -119,8 +119,8 @@ public class RiddleTests
             Assert.Equal(TAppFlow.RiddleScreen, GlobalVars.CurAppFlow);
             Assert.DoesNotContain("LeftMenu", TestGame.Run("wait 2", "show UIHud"));
             TestGame.Run("tap UIRiddle/CloseBtn", "wait 2");
-            Assert.False(UIWindowManager.Singleton.IsVisible<UIRiddle>());
-            Assert.False(UIWindowManager.Singleton.IsVisible<UIRiddleBottom>());
+            Assert.False(Visible<UIRiddle>());
+            Assert.False(Visible<UIRiddleBottom>());
             Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
             Assert.Contains("LeftMenu", TestGame.Run("show UIHud"));
         });

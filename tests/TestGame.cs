@@ -28,6 +28,18 @@ public static class TestGame
         return string.Join("\n", commands.Select(GameSession.Run));
     }
 
+    public static bool Visible<T>() where T : UIWindow
+    {
+        return UIWindowManager.Singleton.IsVisible<T>();
+    }
+
+    /// <summary>The login pop-ups put away, as a player who has closed them.</summary>
+    public static void ClosePopUps()
+    {
+        MapPopManager.ClearMapPopWindow();
+        LoginState.Instance.ClosePopUpWindow(false, true);
+    }
+
     /// <summary>Saves keys into dir before the game starts there.</summary>
     public static void Save(string dir, string json)
     {
