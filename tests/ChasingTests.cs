@@ -52,6 +52,17 @@ public class ChasingTests
     }
 
     [Fact]
+    public void TheBoardShowsOnlyMondayToThursday()
+    {
+        foreach ((string day, bool shown) in new[] { ("2026-12-14", true), ("2026-12-17", true), ("2026-12-18", false), ("2026-12-20", false) })
+        {
+            string dir = NewDir();
+            Save(dir, "{\"StageAvailableCount\":12,\"FinishedStageCount\":11}");
+            Assert.Equal(shown, RunHostOn(dir, day, "show UIHud").Contains("ChasingBoard"));
+        }
+    }
+
+    [Fact]
     public void WinsFindTheChestThenTheKeyAndTheRewardEndsTheChase()
     {
         Fresh.Run(() =>

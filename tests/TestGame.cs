@@ -1,4 +1,6 @@
 // Starts the game as host/ does. Each test body runs through Fresh.Run, as a fresh process would.
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -38,6 +40,29 @@ public static class TestGame
     {
         MapPopManager.ClearMapPopWindow();
         LoginState.Instance.ClosePopUpWindow(false, true);
+    }
+
+    /// <summary>
+    /// Runs host/ on dir as a user would on another day (day "yyyy-MM-dd", 10:00, under Debian's faketime), with
+    /// the commands on its input; gives back what it printed.
+    /// </summary>
+    public static string RunHostOn(string dir, string day, params string[] commands)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("faketime") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (string arg in new[] { "-f", "@" + day + " 10:00:00", Path.Combine(AppContext.BaseDirectory, "Host"), dir })
+        {
+            start.ArgumentList.Add(arg);
+        }
+        using (Process host = Process.Start(start))
+        {
+            host.ErrorDataReceived += (sender, e) => { };
+            host.BeginErrorReadLine();
+            host.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+            host.StandardInput.Close();
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output;
+        }
     }
 
     /// <summary>Saves keys into dir before the game starts there.</summary>
