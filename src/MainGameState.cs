@@ -79,8 +79,8 @@ public class MainGameState : GameState
     /// The after-stage hook: runs once per played stage as the player leaves it (for the map, or to play
     /// it again), won or lost; GlobalVars.CurStageNum, CurAppFlow and GameLogic.Singleton still tell the
     /// stage, its mode and its score. The first win of the newest normal stage opens the next stage here
-    /// (after the end windows, which ask whether it is the first win). The areas that follow a stage's
-    /// result (map pop-ups, collection, chasing, festival, riddle) add their calls after that.
+    /// (after the end windows, which ask whether it is the first win). Collection and chasing count only the
+    /// newest stage, so they come before that; the map pop-ups, festival and riddle after it.
     /// </summary>
     void AfterStage(bool won)
     {
@@ -97,13 +97,10 @@ public class MainGameState : GameState
         if (won && IsNormalStage() && m_stage == user.StageAvailableCount && user.FinishedStageCount < m_stage)
         {
             user.FinishedStageCount = m_stage;
-            DB.SetInt("FinishedStageCount", m_stage);
             if (m_stage < CapsConfig.TotalStageCount)
             {
                 user.StageAvailableCount = m_stage + 1;
                 user.NeedMoveHeadToNextStage = 1;
-                DB.SetInt("StageAvailableCount", user.StageAvailableCount);
-                DB.SetInt("NeedMoveHeadToNextStage", 1);
             }
         }
         if (IsNormalStage())

@@ -8,6 +8,5 @@ public class UIFTUE : UIWindow
     {
         HideWindow(true);
         LocalUser.Current.StageFTUEFinished = GlobalVars.CurStageNum;
-        DB.SetInt("StageFTUEFinished", GlobalVars.CurStageNum);
     }
 }
