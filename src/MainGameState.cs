@@ -51,7 +51,7 @@ public class MainGameState : GameState
         GameArea.AddComponent<UILabel>();
         GameArea.AddComponent<Animation>();
         GameArea.AddComponent<UIButton>();
-        UIToolkits.AddChildComponentMouseClick(GameArea, OnBoardTap);
+        GameArea.AddChildComponentMouseClick(OnBoardTap);
         HudManager.Instance.JustShowMainMenu();
         GameLogic.Singleton.HideUI(false);
         if (GameEnviroment.Instance.OpenDevModeOnMobile)

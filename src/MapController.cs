@@ -175,7 +175,7 @@ public class MapController
         {
             int stage = n;
             Transform point = m_curMapAreaObj.transform.Find("Stage" + n);
-            UIToolkits.AddChildComponentMouseClick(point.gameObject, () => ClickStage(stage));
+            point.gameObject.AddChildComponentMouseClick(() => ClickStage(stage));
             m_mapStages.Add(point);
         }
         if (moveHead)

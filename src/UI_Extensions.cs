@@ -47,6 +47,6 @@ public static class UI_Extensions
     /// <summary>Makes callback the click of the object's button.</summary>
     public static void AddChildComponentMouseClick(this GameObject go, EventDelegate.Callback callback)
     {
-        EventDelegate.Set(go.GetComponent<UIButton>().onClick, callback);
+        UIToolkits.AddChildComponentMouseClick(go, callback);
     }
 }
