@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using KiiCorp.Cloud.Storage;
 
 /// <summary>
@@ -10,6 +11,18 @@ public class CloudStore
     public static CloudStore Instance = new CloudStore();
 
     public List<CloudNotice> LocalNotice = new List<CloudNotice>();
+
+    /// <summary>Reads the server's notices, one a record of the application bucket; a failed read leaves the list as it is.</summary>
+    public void LoadNotice()
+    {
+        new CloudBucket("ServerNotice", BucketScope.Application).Query(null, (list, state) =>
+        {
+            if (state.ResponseSuccess)
+            {
+                LocalNotice = list.Select(p => new CloudNotice { Content = p["Content"].ToString() }).ToList();
+            }
+        });
+    }
 
     /// <summary>The logged-in user; the same object as CloudLoginManager's.</summary>
     public CloudUser CurrentUser

@@ -55,10 +55,16 @@ public class Match3Application : BaseApplication
         new ChasingManager();
         new RiddleManager();
         new GiftBagManager();
-        new CloudLoginManager().OnLoginSuccess = GiftBagManager.Instance.Init;
-
-        ChangeState(new LoginState());
+        // The server's notices are read at login, before the map queues its login pop-ups; the gift offers once the
+        // map is up, and again at each later login.
+        new CloudLoginManager().OnLoginSuccess = CloudStore.Instance.LoadNotice;
         CloudLoginManager.Instance.RetryAutoLogin();
+        ChangeState(new LoginState());
+        CloudLoginManager.Instance.OnLoginSuccess += GiftBagManager.Instance.Init;
+        if (CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess)
+        {
+            GiftBagManager.Instance.Init();
+        }
     }
 
     void Update()

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using KiiCorp.Cloud.Storage;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityPlayer;
 using Xunit;
 
 public class CloudTests
@@ -231,6 +233,36 @@ public class CloudTests
         });
         JObject reply = Records(dir, "friend1").Single();
         Assert.Equal(((int)KiiMsgType.SendReduceRiddleTime, "R2"), ((int)reply["Value1"], (string)reply["Value2"]));
+    }
+
+    [Fact]
+    public void TheServersNoticesShowAtLoginButNotOffline()
+    {
+        string dir = TestGame.NewDir();
+        Fresh.Run(() =>
+        {
+            GameSession.Start(dir);
+            Assert.Contains("ContentTxt \"Welcome!", TestGame.Run("show UIServerNotice"));
+            TestGame.Run("quit");
+        });
+        JObject server = Server(dir);
+        ((JArray)server["app"]["ServerNotice"]).Add(new JObject { ["Content"] = "Second notice." });
+        File.WriteAllText(Path.Combine(dir, "KiiCloud.json"), server.ToString());
+        Fresh.Run(() =>
+        {
+            GameSession.Start(dir);
+            Assert.Contains("Second notice.", TestGame.Run("show UIServerNotice"));
+            TestGame.Run("quit");
+        });
+        Fresh.Run(() =>
+        {
+            Player.Start(dir);
+            Player.Network = false;
+            new GameObject("Match3Application").AddComponent<Match3Application>();
+            TestGame.Run("wait 1");
+            Assert.False(TestGame.Visible<UIServerNotice>());
+            Assert.True(TestGame.Visible<UIActivity>());
+        });
     }
 
     [Fact]

@@ -22,6 +22,11 @@ public static class TestGame
     {
         dir = dir ?? NewDir();
         GameSession.Start(dir);
+        // The server's notice comes first at each login: the player reads it.
+        if (Visible<UIServerNotice>())
+        {
+            GameSession.Run("tap UIServerNotice/CloseBtn");
+        }
         return dir;
     }
 
