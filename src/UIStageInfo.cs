@@ -12,6 +12,16 @@ public class UIStageInfo : UIWindow
         AddChildComponentMouseClick("CloseBtn", () => BaseApplication.BaseSingleton.mCurGameState.ClosePopUpWindow());
     }
 
+    /// <summary>Takes the riddle screen's dark off when this pop-up was opened from there.</summary>
+    public override void OnCloseWindow()
+    {
+        base.OnCloseWindow();
+        if (GlobalVars.CurAppFlow == TAppFlow.RiddleScreen)
+        {
+            UIRiddle.Back();
+        }
+    }
+
     public override void OnShow()
     {
         base.OnShow();

@@ -20,7 +20,7 @@ public class RiddleTests
     }
 
     [Fact]
-    public void TheHudOpensTheRiddleWithItsFirstSubLevelPlayable()
+    public void TheHudOpensTheRiddleWithItsFirstSubLevelPlayableAndOnlyTheOpenBoxButton()
     {
         string dir = TestGame.NewDir();
         TestGame.Save(dir, Player(", " + AllStars));
@@ -37,14 +37,21 @@ public class RiddleTests
             Assert.Contains("Stage1Btn [button]", shown);
             Assert.Contains("Stage2Btn [button disabled]", shown);
             Assert.Contains("Stage3Btn [button disabled]", shown);
+            Assert.Contains("OpenBoxBtn [button]", shown);
+            Assert.Contains("ReduceTimeBtn is hidden", TestGame.Run("tap UIRiddle/ReduceTimeBtn"));
+            Assert.Contains("GetRewardBtn is hidden", TestGame.Run("tap UIRiddle/GetRewardBtn"));
+            Assert.False(DB.HasKey(RiddleManager.Key_Box_Open_Time + 1));
+            // Closing the stage pop-up takes the riddle screen's dark off.
+            Assert.Contains("Dark", TestGame.Run("tap UIRiddle/Stage1Btn", "show UIRiddleBottom"));
+            Assert.DoesNotContain("Dark", TestGame.Run("tap UIStageInfo/CloseBtn", "show UIRiddleBottom"));
         });
     }
 
     [Fact]
-    public void WonSubLevelsOpenTheNextThenTheBoxCountsDownAndGivesItsRewardsOnce()
+    public void WonSubLevelsOpenTheNextThenTheBoxOpensItsTimeIsCutAndItGivesItsRewardsOnce()
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(", " + AllStars));
+        TestGame.Save(dir, Player(", " + AllStars + ", \"Coins\": 10"));
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
@@ -76,9 +83,9 @@ public class RiddleTests
             string opening = TestGame.Run("tap UIRiddle/OpenBoxBtn", "show UIRiddle");
             Assert.Contains("OpeningBoard", opening);
             Assert.Matches("OpenBoxTimeTxt \"0:(10:00|09:5\\d)\"", opening);
-            // Ten minutes later the board turns to the reward.
-            DB.SetLong(RiddleManager.Key_Box_Open_Time + 1, DB.GetLong(RiddleManager.Key_Box_Open_Time + 1) - TimeSpan.FromMinutes(10).Ticks);
-            string ready = TestGame.Run("wait 0.1", "show UIRiddle");
+            // Ten coins cut the ten minutes left, and the board turns to the reward.
+            Assert.Contains("PriceTxt \"10\"", TestGame.Run("tap UIRiddle/ReduceTimeBtn", "show UIRiddleReduceTime"));
+            string ready = TestGame.Run("tap UIRiddleReduceTime/ReduceBtn", "show UIRiddle");
             Assert.Contains("GetBoard", ready);
             Assert.Contains("Hint \"Collect your reward!\"", ready);
             Assert.Contains("RewardTxt \"Gold x30\"", TestGame.Run("tap UIRiddle/GetRewardBtn", "show UIUnlockItem"));
@@ -86,14 +93,12 @@ public class RiddleTests
             Assert.DoesNotContain("GetBoard", TestGame.Run("show UIRiddle"));
             TestGame.Run("tap UIUnlockItem/OKBtn", "wait 3");
             Assert.Equal(30, LocalUser.Current.Coins);
-            Assert.Contains("RewardTxt \"\"", TestGame.Run("tap UIRiddle/GetRewardBtn", "show UIUnlockItem"));
-            TestGame.Run("tap UIUnlockItem/OKBtn", "wait 3");
-            Assert.Equal(30, LocalUser.Current.Coins);
+            Assert.Contains("GetRewardBtn is hidden", TestGame.Run("tap UIRiddle/GetRewardBtn"));
         });
     }
 
     [Fact]
-    public void WithoutHeartsASubLevelOpensNoMoreHearts()
+    public void WithoutHeartsASubLevelOpensNoMoreHeartsWhoseCloseTakesTheDarkOff()
     {
         string dir = TestGame.NewDir();
         TestGame.Save(dir, Player(", \"HeartCount\": 0, \"HeartTime\": \"" + DateTime.UtcNow.Ticks + "\""));
@@ -104,6 +109,7 @@ public class RiddleTests
             TestGame.Run("tap UIRiddle/Stage1Btn");
             Assert.True(Visible<UINoMoreHearts>());
             Assert.False(Visible<UIStageInfo>());
+            Assert.DoesNotContain("Dark", TestGame.Run("tap UINoMoreHearts/CloseBtn", "show UIRiddleBottom"));
         });
     }
 
