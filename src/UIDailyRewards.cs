@@ -122,6 +122,7 @@ public class UIDailyRewards : UIWindow
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             InGameNoticeManager.Instance.AddNotice(Localization.Get("NoticeNeedInternet"));
+            m_okBtn.isEnabled = true;
             return;
         }
         int rewardedDay = 0;

@@ -127,6 +127,9 @@ public class MissionTests
             string shown = TestGame.Run("show UIDailyRewards");
             Assert.Contains("Selected", Day(shown, 1));
             Assert.Contains("OKText \"Sign in\"", shown);
+            // Off-line the claim waits, and OKBtn takes it once the network is back.
+            TestGame.Run("net off", "tap UIDailyRewards/OKBtn", "wait 2", "net on");
+            Assert.Equal(100, DB.GetInt("Coins"));
             TestGame.Run("tap UIDailyRewards/OKBtn", "wait 2");
             Assert.Equal(150, DB.GetInt("Coins"));
             shown = TestGame.Run("show UIDailyRewards");
