@@ -50,18 +50,18 @@ public class GameUserItemManager
     }
 
     /// <summary>
-    /// Adds count of the item; with a time limit (hours) the item works freely for that time instead.
-    /// Infinite hearts are always a time: HeartManager's free hearts for timeLimit hours.
+    /// Adds count of the item; with a time limit (hours) the item works freely for count times that time instead.
+    /// Infinite hearts are always a time: HeartManager's free hearts for count times timeLimit hours.
     /// </summary>
     public void AddItem(PurchasedItem item, int count, int timeLimit = 0)
     {
         if (item == PurchasedItem.Item_InfiniteHeart)
         {
-            HeartManager.StartFreeHeart(timeLimit);
+            HeartManager.StartFreeHeart(timeLimit * count);
         }
         else if (timeLimit > 0)
         {
-            ItemTimeLimitManager.Instance.SetItemTimeLimit(item, timeLimit);
+            ItemTimeLimitManager.Instance.SetItemTimeLimit(item, timeLimit * count);
         }
         else
         {

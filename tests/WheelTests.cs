@@ -122,6 +122,10 @@ public class WheelTests
             TestGame.Run("tap UIActivityDraw/SellBtn", "wait 3");
             Assert.Equal(240, DB.GetInt("Coins"));
             Assert.Equal(0, DB.GetInt("Item_ItemAfterGame_PlusStep"));
+            // A timed prize thrice runs three times its hours.
+            ActivityManager.Singleton.GetLuckyDrawRewardData().ForEach(s => s.goldWeight = s.rewards.Items[0].TimeLimit);
+            TestGame.Run("tap UIActivityDraw/DrawBtn", "wait 8", "tap UIActivityDraw/GetBtn", "wait 8");
+            Assert.StartsWith("02:59:", HeartManager.GetFreeHeartRestTimeStr());
         });
     }
 
