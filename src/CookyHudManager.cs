@@ -1046,7 +1046,7 @@ public class CookyHudManager : HudManager
 
     #region Piggy
     float piggyIconCurrTime = 0;
-    private void RefreshPiggyBoard()
+    public void RefreshPiggyBoard()
     {
         if (m_piggyBoard == null)
         {

@@ -55,9 +55,13 @@ public class UIPiggyBreak : UIWindow
         });
     }
 
-    /// <summary>Closes this window and the bank's windows under it, which showed the opened tier.</summary>
+    /// <summary>
+    /// Closes this window and the bank's windows under it, which showed the opened tier, and redraws the HUD's
+    /// board for the next tier.
+    /// </summary>
     void Close()
     {
         LoginState.Instance.ClosePopUpWindow(false, true);
+        ((CookyHudManager)HudManager.Instance).RefreshPiggyBoard();
     }
 }

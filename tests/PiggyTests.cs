@@ -64,6 +64,7 @@ public class PiggyTests
             Assert.Equal(PiggyType.Level1, piggy.CurrType);
             Assert.Equal(0, piggy.CurrCoin);
             Assert.Null(LoginState.Instance.GetPopUpWindow());
+            Assert.Contains("PiggyCoin \"0\"", TestGame.Run("show UIHud"));
 
             piggy.CurrCoin = 700;
             TestGame.Run("tap UIHud/PiggyBtn", "tap UIPiggyInfo/OpenBtn");
