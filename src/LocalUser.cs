@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 /// <summary>
 /// The player's profile, kept in DB: each property reads and writes the DB key of its own name; the
 /// arrays are loaded at creation and saved by whoever changes them (DB.SetIntArray under the field's
-/// name); Coins mirrors DB "Coins", which PaymentManager keeps.
+/// name); Coins mirrors DB "Coins", which PaymentManager keeps, and PetPoint DB "PetPoint", which PetManager keeps.
 /// </summary>
 public class LocalUser
 {
@@ -15,6 +15,7 @@ public class LocalUser
     public static LocalUser Current;
 
     public int Coins;
+    public int PetPoint;
     /// <summary>How many times the game was started earlier today.</summary>
     public int LoginCountToday;
 
@@ -33,6 +34,7 @@ public class LocalUser
     public LocalUser()
     {
         Coins = DB.GetInt("Coins");
+        PetPoint = DB.GetInt("PetPoint");
         StageStars = Load("StageStars", CapsConfig.TotalStageCount);
         StageScores = Load("StageScores", CapsConfig.TotalStageCount);
         RiddleStars = Load("RiddleStars", CapsConfig.TotalStageCount * 3);
@@ -54,7 +56,6 @@ public class LocalUser
     public int StageFTUEFinished { get { return Get(); } set { Set(value); } }
     public int NeedMoveHeadToNextStage { get { return Get(); } set { Set(value); } }
     public int LukyDrawWithGoldCount { get { return Get(); } set { Set(value); } }
-    public int PetPoint { get { return Get(); } set { Set(value); } }
     /// <summary>The day the daily reward was last taken, as YYMMDD.</summary>
     public int DailyGetRewardDay { get { return Get(); } set { Set(value); } }
     /// <summary>The index in the streak of the last daily reward taken (0 for the first day).</summary>

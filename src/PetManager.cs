@@ -10,9 +10,10 @@ public class PetManager
         Singleton = this;
     }
 
-    /// <summary>Adds (or, when negative, takes) pet points; they are saved in LocalUser.</summary>
+    /// <summary>Adds (or, when negative, takes) pet points: saved in DB "PetPoint" and shown by LocalUser.</summary>
     public void AddPetPoint(int points)
     {
+        DB.SetInt("PetPoint", DB.GetInt("PetPoint") + points);
         LocalUser.Current.PetPoint += points;
     }
 }

@@ -75,7 +75,7 @@ public class UINewItem : UIWindow
         {
 
             LocalUser.Current.Coins += tempGold;
-            PetManager.Singleton.AddPetPoint(tempPet);
+            LocalUser.Current.PetPoint += tempPet;
 
         });
         if (!fly)
@@ -122,7 +122,7 @@ public class UINewItem : UIWindow
         {
             UIWindowManager.Singleton.CreateWindow<UINewItem>();
         }
-        PetManager.Singleton.AddPetPoint(-petPointNum);
+        LocalUser.Current.PetPoint -= petPointNum;
         if (m_instance.m_addPetPoint == 0 && petPointNum > 0)
         {
             m_instance.m_petPointIndex = m_instance.m_freeIndex;

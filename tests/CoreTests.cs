@@ -71,7 +71,7 @@ public class CoreTests
             Assert.Equal(1, LocalUser.Current.StageAvailableCount);
             LocalUser.Current.StageAvailableCount = 8;
             LocalUser.Current.FinishedStageCount = 7;
-            LocalUser.Current.PetPoint = 12;
+            PetManager.Singleton.AddPetPoint(12);
             LocalUser.Current.StageStars[0] = 3;
             LocalUser.Current.RiddleStars[1] = 2;
             DB.SetIntArray("StageStars", LocalUser.Current.StageStars);

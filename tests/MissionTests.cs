@@ -202,6 +202,8 @@ public class MissionTests
             string shown = TestGame.Run("show UINewItem");
             Assert.Contains("ItemNum \"x80\"", shown);
             Assert.Contains("ItemNum \"x15\"", shown);
+            // The counter waits for OK; the save has the points already.
+            Assert.Equal(new[] { 0, 15 }, new[] { LocalUser.Current.PetPoint, DB.GetInt("PetPoint") });
             TestGame.Run("tap UINewItem/OKBtn", "wait 2");
             Assert.Equal(180, LocalUser.Current.Coins);
             Assert.Equal(15, LocalUser.Current.PetPoint);
