@@ -24,11 +24,12 @@ public class StageData
         return new StageData();
     }
 
-    /// <summary>Loads the row of GlobalVars.CurStageNum.</summary>
+    /// <summary>Loads the row of GlobalVars.CurStageNum; with no stage chosen yet (0), of the player's newest.</summary>
     public void LoadCurrentStage()
     {
         string[] rows = Resources.Load<TextAsset>("StageTable").text.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-        string[] row = rows[(GlobalVars.CurStageNum - 1) % (rows.Length - 1) + 1].Split('\t');
+        int stage = GlobalVars.CurStageNum > 0 ? GlobalVars.CurStageNum : LocalUser.Current.StageAvailableCount;
+        string[] row = rows[(stage - 1) % (rows.Length - 1) + 1].Split('\t');
         StepLimit = int.Parse(row[1]);
         StarScore = new[] { int.Parse(row[2]), int.Parse(row[3]), int.Parse(row[4]) };
         string[][] targets = row[5].Split(';').Select(t => t.Split(':')).ToArray();
