@@ -127,6 +127,9 @@ public class MissionTests
             string shown = TestGame.Run("show UIDailyRewards");
             Assert.Contains("Selected", Day(shown, 1));
             Assert.Contains("OKText \"Sign in\"", shown);
+            // Off-line the claim waits, and OKBtn takes it once the network is back.
+            TestGame.Run("net off", "tap UIDailyRewards/OKBtn", "wait 2", "net on");
+            Assert.Equal(100, DB.GetInt("Coins"));
             TestGame.Run("tap UIDailyRewards/OKBtn", "wait 2");
             Assert.Equal(150, DB.GetInt("Coins"));
             shown = TestGame.Run("show UIDailyRewards");
@@ -199,6 +202,8 @@ public class MissionTests
             string shown = TestGame.Run("show UINewItem");
             Assert.Contains("ItemNum \"x80\"", shown);
             Assert.Contains("ItemNum \"x15\"", shown);
+            // The counter waits for OK; the save has the points already.
+            Assert.Equal(new[] { 0, 15 }, new[] { LocalUser.Current.PetPoint, DB.GetInt("PetPoint") });
             TestGame.Run("tap UINewItem/OKBtn", "wait 2");
             Assert.Equal(180, LocalUser.Current.Coins);
             Assert.Equal(15, LocalUser.Current.PetPoint);
