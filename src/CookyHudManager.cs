@@ -495,7 +495,7 @@ public class CookyHudManager : HudManager
     /// Rebuilds every side-menu board and then stacks the active ones. The layout must run last,
     /// because the refresh calls above change which children are active.
     /// </summary>
-    protected override void RefreshLeftOrRightMenu()
+    public override void RefreshLeftOrRightMenu()
     {
         base.RefreshLeftOrRightMenu();
         RefreshTotalStar();

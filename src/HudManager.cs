@@ -488,7 +488,7 @@ public class HudManager
         }
     }
 
-    protected virtual void RefreshLeftOrRightMenu()
+    public virtual void RefreshLeftOrRightMenu()
     {
         // The refresh order decides which collectable board gets the single pulse.
         AlertCount = 0;

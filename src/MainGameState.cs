@@ -142,7 +142,10 @@ public class MainGameState : GameState
             {
                 play.CollectCount[target]++;
             }
-            CollectionManager.Instance.AddTempCollect(cleared[i]);
+            if (IsNormalStage())
+            {
+                CollectionManager.Instance.AddTempCollect(cleared[i]);
+            }
         }
         play.StepLimit--;
         bool hasBomb = GlobalVars.CurStageData.TimeBombStep > 0;

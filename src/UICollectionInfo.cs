@@ -55,6 +55,7 @@ public class UICollectionInfo : UIWindow
         else
         {
             LoginState.Instance.ClosePopUpWindow(true, false);
+            HudManager.Instance.RefreshLeftOrRightMenu();
         }
     }
 }

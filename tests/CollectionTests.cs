@@ -109,6 +109,25 @@ public class CollectionTests
             Assert.Equal(3, DB.GetInt(CollectionManager.Key_Reward_State));
             Assert.False(manager.isActive);
             Assert.False(Visible<UICollectionInfo>());
+            Assert.DoesNotContain("CollectionBoard", TestGame.Run("show UIHud"));
+        });
+    }
+
+    [Fact]
+    public void AFestivalStageOnTheNewestStageNumberAddsNoPieces()
+    {
+        Fresh.Run(() =>
+        {
+            Start(10, ",\"Key_Festival_Finished_StageHalloween\":9");
+            Assert.True(Window(Weekday(), 48));
+            ClearPopUps();
+            TestGame.Run("tap UIHud/HalloweenBtn", "wait 1");
+            FestivalTests.PlayFestivalStage();
+            Assert.Equal(10, GlobalVars.CurStageNum);
+            Assert.True(Visible<UIRetry>());
+            TestGame.Run("tap UIRetry/NextBtn", "wait 3");
+            Assert.Equal(0, CollectionManager.Instance.tempCount);
+            Assert.Equal(0, CollectionManager.Instance.CollectCount);
         });
     }
 

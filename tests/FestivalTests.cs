@@ -141,7 +141,7 @@ public class FestivalTests
     }
 
     /// <summary>Plays the current festival stage from the map until it ends: won with the retry window, or lost with the end window.</summary>
-    static void PlayFestivalStage()
+    internal static void PlayFestivalStage()
     {
         UnityEngine.Random.InitState(7);
         TestGame.Run("tap UIHalloweenMap/PlayBtn", "tap UIStageInfo/PlayBtn");
