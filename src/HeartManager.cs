@@ -99,7 +99,6 @@ public static class HeartManager
         if (HeartCount > 0)
         {
             HeartCount--;
-            DB.SetInt("HeartCount", HeartCount);
             return true;
         }
         return GameUserItemManager.Instance.UseItem(PurchasedItem.Item_AddOneHeart, 1);

@@ -1,6 +1,5 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 /// <summary>
 /// A stage's data: step limit, star scores, collect targets and time bomb. The stage table
@@ -27,9 +26,9 @@ public class StageData
     /// <summary>Loads the row of GlobalVars.CurStageNum; with no stage chosen yet (0), of the player's newest.</summary>
     public void LoadCurrentStage()
     {
-        string[] rows = Resources.Load<TextAsset>("StageTable").text.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+        List<string[]> rows = new ConfigOperator().ReadTextTable(ResourceManager.Singleton.LoadTextFile("StageTable"), new[] { "\t" });
         int stage = GlobalVars.CurStageNum > 0 ? GlobalVars.CurStageNum : LocalUser.Current.StageAvailableCount;
-        string[] row = rows[(stage - 1) % (rows.Length - 1) + 1].Split('\t');
+        string[] row = rows[(stage - 1) % rows.Count];
         StepLimit = int.Parse(row[1]);
         StarScore = new[] { int.Parse(row[2]), int.Parse(row[3]), int.Parse(row[4]) };
         string[][] targets = row[5].Split(';').Select(t => t.Split(':')).ToArray();
