@@ -57,7 +57,7 @@ public class ChasingTests
         foreach ((string day, bool shown) in new[] { ("2026-12-14", true), ("2026-12-17", true), ("2026-12-18", false), ("2026-12-20", false) })
         {
             string dir = NewDir();
-            Save(dir, "{\"StageAvailableCount\":12,\"FinishedStageCount\":11}");
+            Save(dir, Keys(12));
             Assert.Equal(shown, RunHostOn(dir, day, "show UIHud").Contains("ChasingBoard"));
         }
     }

@@ -8,7 +8,7 @@ public static class EventsGame
     public static void Start(int stage, string more = "")
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\":" + stage + ",\"FinishedStageCount\":" + (stage - 1) + more + "}");
+        TestGame.Save(dir, TestGame.Keys(stage, more));
         TestGame.Start(dir);
     }
 

@@ -4,20 +4,12 @@ using static TestGame;
 
 public class FestivalTests
 {
-    /// <summary>Saved data of a player who plays the given stage next.</summary>
-    static string Player(int stage, string more = "")
-    {
-        return "{\"StageAvailableCount\": " + stage + ", \"FinishedStageCount\": " + (stage - 1) + more + "}";
-    }
-
     [Fact]
     public void HalloweenShowsItsBoardAndPushAndItsButtonOpensTheMap()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(10));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10);
             string hud = TestGame.Run("show UIHud");
             Assert.Contains("HalloweenBoard", hud);
             Assert.Matches("HalloweenTime \"(\\d+Days|\\d\\d:\\d\\d:\\d\\d)\"", hud);
@@ -41,7 +33,7 @@ public class FestivalTests
     {
         string dir = TestGame.NewDir();
         // Christmas opens at stage 3, Halloween at 6: the first active one turns the other's switch off.
-        TestGame.Save(dir, Player(4));
+        TestGame.Save(dir, Keys(4));
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
@@ -52,7 +44,7 @@ public class FestivalTests
             Assert.DoesNotContain("HalloweenBoard", hud);
             Assert.Contains(MapPopManager.InMapNeedPopWindowList, w => w is UIChristmasPush);
         });
-        TestGame.Save(dir, Player(10));
+        TestGame.Save(dir, Keys(10));
         Fresh.Run(() =>
         {
             TestGame.Start(dir);
@@ -67,11 +59,9 @@ public class FestivalTests
     [Fact]
     public void ReloadLeavesAWorkingManager()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(10));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10);
             FestivalManager before = FestivalManager.Instance;
             before.Reload();
             Assert.NotNull(FestivalManager.Instance);
@@ -115,11 +105,9 @@ public class FestivalTests
     [Fact]
     public void WithoutEnergyTheStageCannotStartAndEnergyComesBackByItsInterval()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(10, ", \"Key_Energy_CountHalloween\": 0, \"Coins\": 30"));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10, ", \"Key_Energy_CountHalloween\": 0, \"Coins\": 30");
             ClosePopUps();
             FestivalManager.Instance.ShowFestivalMap();
             TestGame.Run("wait 1");
@@ -147,22 +135,15 @@ public class FestivalTests
         TestGame.Run("tap UIHalloweenMap/PlayBtn", "tap UIStageInfo/PlayBtn");
         Assert.IsType<MainGameState>(Match3Application.Singleton.mCurGameState);
         Assert.False(Visible<UIHalloweenMap>());
-        for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
-        {
-            Assert.True(moves < 20);
-            TestGame.Run("tap Board");
-        }
-        TestGame.Run("wait 6");
+        PlayToEnd();
     }
 
     [Fact]
     public void AWonFestivalStageMovesOnAndGivesItsRewardALostOneSpendsEnergyAndGoesBack()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(10, ", \"Key_Festival_Finished_StageHalloween\": 4"));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10, ", \"Key_Festival_Finished_StageHalloween\": 4");
             ClosePopUps();
             TestGame.Run("tap UIHud/HalloweenBtn", "wait 1");
             PlayFestivalStage();
@@ -192,7 +173,7 @@ public class FestivalTests
     public void TheLastStageStartsOverAndEndsThePushAndALossFallsBackByEachFestivalsRule()
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(10));
+        TestGame.Save(dir, Keys(10));
         Fresh.Run(() =>
         {
             TestGame.Start(dir);

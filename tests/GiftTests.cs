@@ -11,7 +11,7 @@ public class GiftTests
     static string Player(bool dailyTaken = true, string keys = "", int stage = 2)
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\": " + stage + ", \"FinishedStageCount\": " + (stage - 1) + ", \"DailyGetRewardDay\": " + (dailyTaken ? Today : 0) + keys + "}");
+        TestGame.Save(dir, TestGame.Keys(stage, ", \"DailyGetRewardDay\": " + (dailyTaken ? Today : 0) + keys));
         return dir;
     }
 

@@ -155,8 +155,7 @@ public class HudTests
     {
         Fresh.Run(() =>
         {
-            int today = DateTime.Now.Year % 100 * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
-            StartQuiet(Advanced.Replace("}", ", \"DailyGetRewardDay\": " + today + ", \"VideoDaily\": 1}"));
+            StartQuiet(Advanced.Replace("}", ", " + NoDaily + "}"));
             Func<string, Type> open = button =>
             {
                 LoginState.Instance.ClosePopUpWindow(false, true);

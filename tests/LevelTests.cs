@@ -10,8 +10,7 @@ public class LevelTests
     static string Player(int available, int coins, string more = "")
     {
         string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\":" + available + ",\"FinishedStageCount\":" + (available - 1)
-            + ",\"Coins\":" + coins + more + "}");
+        TestGame.Save(dir, Keys(available, ",\"Coins\":" + coins + more));
         return dir;
     }
 

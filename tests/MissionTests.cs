@@ -8,8 +8,7 @@ public class MissionTests
     /// <summary>Saved keys of a player at that stage whose daily reward is taken today, and more keys.</summary>
     public static string Player(int stage, int coins, string more = "")
     {
-        return "{\"StageAvailableCount\": " + stage + ", \"FinishedStageCount\": " + (stage - 1) + ", \"Coins\": " + coins
-            + ", \"DailyGetRewardDay\": " + DateTime.Now.ToString("yyMMdd") + ", \"VideoDaily\": 1" + more + "}";
+        return TestGame.Keys(stage, ", \"Coins\": " + coins + ", " + TestGame.NoDaily + more);
     }
 
     static string Saved(string more)

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityPlayer;
 using Xunit;
+using static TestGame;
 
 public class PaymentTests
 {
@@ -26,7 +27,7 @@ public class PaymentTests
 
     static string Message()
     {
-        return UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().Visible ? TestGame.Run("show UIMessageBox") : "";
+        return Visible<UIMessageBox>() ? TestGame.Run("show UIMessageBox") : "";
     }
 
     [Fact]
@@ -91,11 +92,11 @@ public class PaymentTests
             GameEnviroment.Instance.HideStore = 1;
             TestGame.Run("tap UIActivity/OKBtn");
             Assert.Contains("The store is closed.", Message());
-            Assert.False(UIWindowManager.Singleton.GetUIWindow<UIStore>().Visible);
+            Assert.False(Visible<UIStore>());
             GameEnviroment.Instance.HideStore = 0;
             TestGame.Run("tap UIMessageBox/OkBtn", "tap UIHud/AddCoinBtn");
             Assert.Equal("UIStore", PaymentManager.GetInstance().CartType);
-            Assert.True(UIWindowManager.Singleton.GetUIWindow<UIStore>().Visible);
+            Assert.True(Visible<UIStore>());
         });
     }
 
@@ -110,7 +111,7 @@ public class PaymentTests
             Assert.Contains("Waiting for the store...", Player.Show("UIWait"));
             Player.Frame();
             Assert.Contains("The purchase failed.", Message());
-            Assert.False(UIWindowManager.Singleton.GetUIWindow<UIWait>().Visible);
+            Assert.False(Visible<UIWait>());
             Assert.Equal(0, LocalUser.Current.Coins);
             TestGame.Run("tap UIMessageBox/OkBtn", "tap UIStore/CloseBtn", "tap UIHud/SubscribeBtn", "tap UISubscribe/SubscribeBtn");
             Assert.Contains("The purchase failed.", Message());
@@ -122,11 +123,9 @@ public class PaymentTests
     [Fact]
     public void AnUnpaidContinueBringsTheGameEndBack()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, "{\"StageAvailableCount\": 9, \"FinishedStageCount\": 8}");
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(9);
             UnityEngine.Random.InitState(1);
             TestGame.Run("tap UIActivity/CancelBtn", "tap Map3D/Stage9", "tap UIStageInfo/PlayBtn");
             for (int i = 0; i < 5; i++)
@@ -134,7 +133,7 @@ public class PaymentTests
                 TestGame.Run("tap Board");
             }
             TestGame.Run("wait 2", "tap UIGameEnd/PlayOnWithBuy1");
-            Assert.False(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible);
+            Assert.False(Visible<UIGameEnd>());
             Assert.Contains("The purchase failed.", Message());
             TestGame.Run("tap UIMessageBox/OkBtn");
             Assert.Same(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>(), GameState.Instance.GetPopUpWindow());
@@ -221,7 +220,7 @@ public class PaymentTests
             PaymentManager.GetInstance().Restore();
             TestGame.Run("wait 0.1");
             Assert.True(SubscribeManager.Instance.HadSubscribe);
-            Assert.True(UIWindowManager.Singleton.GetUIWindow<UISubscribeReward>().Visible);
+            Assert.True(Visible<UISubscribeReward>());
         });
     }
 
@@ -267,7 +266,7 @@ public class PaymentTests
                 payment.BuySubscribe((int)PayIndex.Subscribe);
             });
             Assert.DoesNotContain("WantToPurchase", log);
-            Assert.False(UIWindowManager.Singleton.GetUIWindow<UIWait>().Visible);
+            Assert.False(Visible<UIWait>());
             TestGame.Run("wait 0.1");
             Assert.True(payment.InitPaymentSDKResult);
             Assert.Equal("0.99", payment.GetPaymentItemByIndex(0).GetDefaultSubItem().PriceStr);
@@ -296,7 +295,7 @@ public class PaymentTests
             // The store still holds it while the player's record is gone: the renewal grants it again.
             payment.RenewSubscriptions();
             Assert.True(subscribe.HadSubscribe);
-            Assert.True(UIWindowManager.Singleton.GetUIWindow<UISubscribeReward>().Visible);
+            Assert.True(Visible<UISubscribeReward>());
 
             Assert.True(payment.OnUpdateSubscriptionDate(DateTime.Now.AddDays(-1), DateTime.MinValue));
             Assert.False(subscribe.SubscribeValidity());

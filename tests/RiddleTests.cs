@@ -6,12 +6,6 @@ public class RiddleTests
 {
     const string AllStars = "\"StageStars\": \"3,3,3,3,3,3,3,3,3\"";
 
-    /// <summary>Saved data of a player who has finished nine stages.</summary>
-    static string Player(string more = "")
-    {
-        return "{\"StageAvailableCount\": 10, \"FinishedStageCount\": 9" + more + "}";
-    }
-
     /// <summary>The login pop-ups put away, then the first riddle picked from the HUD.</summary>
     static string OpenFirstRiddle()
     {
@@ -22,11 +16,9 @@ public class RiddleTests
     [Fact]
     public void TheHudOpensTheRiddleWithItsFirstSubLevelPlayableAndOnlyTheOpenBoxButton()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(", " + AllStars));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10, ", " + AllStars);
             Assert.Contains("RiddleBoard", TestGame.Run("show UIHud"));
             string shown = OpenFirstRiddle();
             Assert.Contains("Name \"Riddle 1\"", shown);
@@ -50,11 +42,9 @@ public class RiddleTests
     [Fact]
     public void WonSubLevelsOpenTheNextThenTheBoxOpensItsTimeIsCutAndItGivesItsRewardsOnce()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(", " + AllStars + ", \"Coins\": 10"));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10, ", " + AllStars + ", \"Coins\": 10");
             OpenFirstRiddle();
             UnityEngine.Random.InitState(7);
             for (int sub = 1; sub <= 3; sub++)
@@ -63,12 +53,8 @@ public class RiddleTests
                 Assert.Equal(TAppFlow.GameMode_Riddle, GlobalVars.CurAppFlow);
                 Assert.Equal(sub + 1, GlobalVars.CurStageNum);
                 Assert.False(Visible<UIRiddle>());
-                for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
-                {
-                    Assert.True(moves < 20);
-                    TestGame.Run("tap Board");
-                }
-                TestGame.Run("wait 6", "tap UIRetry/NextBtn", "wait 2");
+                PlayToEnd();
+                TestGame.Run("tap UIRetry/NextBtn", "wait 2");
                 Assert.True(Visible<UIRiddle>());
                 Assert.Equal(sub, LocalUser.Current.RiddleProgress[0]);
                 Assert.True(RiddleManager.Singleton.GetCurStageStar(sub) > 0);
@@ -100,11 +86,9 @@ public class RiddleTests
     [Fact]
     public void WithoutHeartsASubLevelOpensNoMoreHeartsWhoseCloseTakesTheDarkOff()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player(", \"HeartCount\": 0, \"HeartTime\": \"" + DateTime.UtcNow.Ticks + "\""));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10, ", \"HeartCount\": 0, \"HeartTime\": \"" + DateTime.UtcNow.Ticks + "\"");
             OpenFirstRiddle();
             TestGame.Run("tap UIRiddle/Stage1Btn");
             Assert.True(Visible<UINoMoreHearts>());
@@ -116,11 +100,9 @@ public class RiddleTests
     [Fact]
     public void CloseReturnsToTheMapWithItsHudItems()
     {
-        string dir = TestGame.NewDir();
-        TestGame.Save(dir, Player());
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10);
             OpenFirstRiddle();
             Assert.Equal(TAppFlow.RiddleScreen, GlobalVars.CurAppFlow);
             Assert.DoesNotContain("LeftMenu", TestGame.Run("wait 2", "show UIHud"));
@@ -135,12 +117,10 @@ public class RiddleTests
     [Fact]
     public void TheBoxStateFollowsProgressStarsAndTimer()
     {
-        string dir = TestGame.NewDir();
         // 24 stars on the stages and 2 in the riddle: 26 of the 27 that the first box asks for.
-        TestGame.Save(dir, Player(", \"StageStars\": \"3,3,3,3,3,3,2,2,2\", \"RiddleStars\": \"1,1,0\", \"RiddleProgress\": \"2,0,0\""));
         Fresh.Run(() =>
         {
-            TestGame.Start(dir);
+            EventsGame.Start(10, ", \"StageStars\": \"3,3,3,3,3,3,2,2,2\", \"RiddleStars\": \"1,1,0\", \"RiddleProgress\": \"2,0,0\"");
             RiddleManager riddles = RiddleManager.Singleton;
             riddles.CurStageNum = 1;
             Assert.Equal(RiddleManager.LevelState.LOCKED, riddles.GetLevelState(1));

@@ -70,6 +70,26 @@ public static class TestGame
         }
     }
 
+    /// <summary>Saved keys of a player whose newest stage is that one, with more keys (",\"Key\":value").</summary>
+    public static string Keys(int stage, string more = "")
+    {
+        return "{\"StageAvailableCount\":" + stage + ",\"FinishedStageCount\":" + (stage - 1) + more + "}";
+    }
+
+    /// <summary>Keys that leave no daily reward to pop.</summary>
+    public static readonly string NoDaily = "\"DailyGetRewardDay\":" + DateTime.Now.ToString("yyMMdd") + ",\"VideoDaily\":1";
+
+    /// <summary>Taps the board until the stage ends, then lets the end play out.</summary>
+    public static void PlayToEnd()
+    {
+        for (int moves = 0; GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_End; moves++)
+        {
+            Assert.True(moves < 20);
+            Run("tap Board");
+        }
+        Run("wait 6");
+    }
+
     /// <summary>Saves keys into dir before the game starts there.</summary>
     public static void Save(string dir, string json)
     {
