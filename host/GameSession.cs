@@ -14,7 +14,6 @@ public static class GameSession
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        Directory.CreateDirectory(dataDir);
         Player.Start(Path.GetFullPath(dataDir));
         GameObject app = new GameObject("Match3Application");
         app.AddComponent<Match3Application>();

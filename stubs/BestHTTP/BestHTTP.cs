@@ -63,11 +63,6 @@ namespace BestHTTP
             get { return StatusCode >= 200 && StatusCode < 300; }
         }
 
-        public string DataAsText
-        {
-            get { return Encoding.UTF8.GetString(Data); }
-        }
-
         public Texture2D DataAsTexture2D
         {
             get

@@ -42,7 +42,7 @@ namespace KiiCorp.Cloud.Storage
         {
             get
             {
-                if (s_root == null || s_path != FilePath)
+                if (s_root == null)
                 {
                     s_path = FilePath;
                     if (File.Exists(s_path))
@@ -62,7 +62,6 @@ namespace KiiCorp.Cloud.Storage
 
         public static void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(s_path)));
             File.WriteAllText(s_path, s_root.ToString(Formatting.Indented));
         }
 
@@ -137,11 +136,6 @@ namespace KiiCorp.Cloud.Storage
         public static KiiUser UserWithID(string id)
         {
             return new KiiUser(id, null);
-        }
-
-        public static void LogOut()
-        {
-            CurrentUser = null;
         }
 
         public KiiBucket Bucket(string name)
@@ -245,10 +239,6 @@ namespace KiiCorp.Cloud.Storage
                     result.Add(new KiiObject(m_userId, Name, (JObject)data.DeepClone()));
                 }
             }
-            if (query != null && query.Limit > 0 && result.Count > query.Limit)
-            {
-                result.RemoveRange(query.Limit, result.Count - query.Limit);
-            }
             callback(result, null);
         }
     }
@@ -269,11 +259,6 @@ namespace KiiCorp.Cloud.Storage
         public string ID
         {
             get { return (string)m_data["_id"]; }
-        }
-
-        public DateTime CreatedTime
-        {
-            get { return new DateTime((long)(m_data["_created"] ?? 0L), DateTimeKind.Utc); }
         }
 
         public object this[string key]
@@ -312,16 +297,6 @@ namespace KiiCorp.Cloud.Storage
         public long GetLong(string key, long fallback = 0)
         {
             return m_data[key] == null ? fallback : m_data[key].Value<long>();
-        }
-
-        public double GetDouble(string key, double fallback = 0)
-        {
-            return m_data[key] == null ? fallback : m_data[key].Value<double>();
-        }
-
-        public bool GetBoolean(string key, bool fallback = false)
-        {
-            return m_data[key] == null ? fallback : m_data[key].Value<bool>();
         }
 
         public string GetString(string key, string fallback = null)
@@ -378,16 +353,6 @@ namespace KiiCorp.Cloud.Storage
             return new KiiClause(o => o[key] != null && JToken.DeepEquals(o[key], JToken.FromObject(value)));
         }
 
-        public static KiiClause And(params KiiClause[] clauses)
-        {
-            return new KiiClause(o => clauses.All(c => c.m_test(o)));
-        }
-
-        public static KiiClause Or(params KiiClause[] clauses)
-        {
-            return new KiiClause(o => clauses.Any(c => c.m_test(o)));
-        }
-
         internal bool Matches(JObject o)
         {
             return m_test(o);
@@ -398,16 +363,10 @@ namespace KiiCorp.Cloud.Storage
     {
         readonly KiiClause m_clause;
 
-        public KiiQuery() : this(null)
-        {
-        }
-
         public KiiQuery(KiiClause clause)
         {
             m_clause = clause;
         }
-
-        public int Limit { get; set; }
 
         internal bool Matches(JObject o)
         {

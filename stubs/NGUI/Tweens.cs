@@ -26,8 +26,6 @@ public class EventDelegate
         m_callback = call;
     }
 
-    public bool oneShot { get; set; }
-
     public void Execute()
     {
         m_callback?.Invoke();
@@ -39,21 +37,10 @@ public class EventDelegate
         list.Add(new EventDelegate(callback));
     }
 
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot = false)
-    {
-        EventDelegate d = new EventDelegate(callback) { oneShot = oneShot };
-        list.Add(d);
-        return d;
-    }
-
     public static void Execute(List<EventDelegate> list)
     {
         foreach (EventDelegate d in list.ToArray())
         {
-            if (d.oneShot)
-            {
-                list.Remove(d);
-            }
             d.Execute();
         }
     }
@@ -61,8 +48,6 @@ public class EventDelegate
 
 public abstract class UITweener : MonoBehaviour
 {
-    public static UITweener current;
-
     public float duration = 1f;
     public float delay;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
@@ -80,12 +65,6 @@ public abstract class UITweener : MonoBehaviour
     {
         get { return m_amountPerDelta < 0 ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; }
         set { m_amountPerDelta = Math.Abs(m_amountPerDelta) * (value == AnimationOrTween.Direction.Reverse ? -1 : 1); }
-    }
-
-    public float tweenFactor
-    {
-        get { return m_factor; }
-        set { m_factor = Mathf.Clamp01(value); }
     }
 
     public void PlayForward()
@@ -114,7 +93,7 @@ public abstract class UITweener : MonoBehaviour
 
     public void AddOnFinished(EventDelegate.Callback callback)
     {
-        EventDelegate.Add(onFinished, callback);
+        onFinished.Add(new EventDelegate(callback));
     }
 
     public void SetOnFinished(EventDelegate.Callback callback)
@@ -143,10 +122,7 @@ public abstract class UITweener : MonoBehaviour
         if (done)
         {
             enabled = false;
-            UITweener previous = current;
-            current = this;
             EventDelegate.Execute(onFinished);
-            current = previous;
         }
     }
 
@@ -163,12 +139,6 @@ public class TweenPosition : UITweener
     public Vector3 from;
     public Vector3 to;
 
-    public Vector3 value
-    {
-        get { return transform.localPosition; }
-        set { transform.localPosition = value; }
-    }
-
     protected internal override void OnBlankAdded()
     {
         from = to = transform.localPosition;
@@ -176,7 +146,7 @@ public class TweenPosition : UITweener
 
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = Vector3.LerpUnclamped(from, to, factor);
+        transform.localPosition = Vector3.LerpUnclamped(from, to, factor);
     }
 }
 
@@ -185,15 +155,9 @@ public class TweenScale : UITweener
     public Vector3 from = Vector3.one;
     public Vector3 to = Vector3.one;
 
-    public Vector3 value
-    {
-        get { return transform.localScale; }
-        set { transform.localScale = value; }
-    }
-
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = Vector3.LerpUnclamped(from, to, factor);
+        transform.localScale = Vector3.LerpUnclamped(from, to, factor);
     }
 }
 
@@ -202,25 +166,12 @@ public class TweenAlpha : UITweener
     public float from = 1f;
     public float to = 1f;
 
-    public float value
-    {
-        get
-        {
-            UIRect rect = gameObject.GetComponents<UIRect>().Length > 0 ? gameObject.GetComponents<UIRect>()[0] : null;
-            return rect != null ? rect.alpha : to;
-        }
-        set
-        {
-            foreach (UIRect rect in gameObject.GetComponents<UIRect>())
-            {
-                rect.alpha = value;
-            }
-        }
-    }
-
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = from + (to - from) * factor;
+        foreach (UIWidget w in gameObject.GetComponents<UIWidget>())
+        {
+            w.alpha = from + (to - from) * factor;
+        }
     }
 }
 
@@ -229,25 +180,12 @@ public class TweenColor : UITweener
     public Color from = Color.white;
     public Color to = Color.white;
 
-    public Color value
-    {
-        get
-        {
-            UIWidget[] widgets = gameObject.GetComponents<UIWidget>();
-            return widgets.Length > 0 ? widgets[0].color : to;
-        }
-        set
-        {
-            foreach (UIWidget w in gameObject.GetComponents<UIWidget>())
-            {
-                w.color = value;
-            }
-        }
-    }
-
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        value = Color.Lerp(from, to, factor);
+        foreach (UIWidget w in gameObject.GetComponents<UIWidget>())
+        {
+            w.color = Color.Lerp(from, to, factor);
+        }
     }
 }
 
@@ -255,17 +193,6 @@ public class TweenColor : UITweener
 public static class Localization
 {
     static Dictionary<string, string> s_table;
-    static string s_folder;
-
-    public static string language
-    {
-        get { return "English"; }
-    }
-
-    public static bool Exists(string key)
-    {
-        return Table.ContainsKey(key);
-    }
 
     public static string Get(string key)
     {
@@ -277,9 +204,8 @@ public static class Localization
     {
         get
         {
-            if (s_table == null || s_folder != Resources.Folder)
+            if (s_table == null)
             {
-                s_folder = Resources.Folder;
                 s_table = new Dictionary<string, string>();
                 TextAsset asset = Resources.Load<TextAsset>("Localization");
                 if (asset != null)

@@ -2,18 +2,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIRect : MonoBehaviour
-{
-    public virtual float alpha { get; set; } = 1f;
-}
-
-public class UIWidget : UIRect
+public class UIWidget : MonoBehaviour
 {
     Color m_color = Color.white;
 
     public int width { get; set; } = 100;
     public int height { get; set; } = 100;
-    public int depth { get; set; }
 
     public Color color
     {
@@ -21,7 +15,7 @@ public class UIWidget : UIRect
         set { m_color = value; }
     }
 
-    public override float alpha
+    public float alpha
     {
         get { return m_color.a; }
         set { m_color.a = value; }
@@ -63,11 +57,8 @@ public class UIButtonColor : MonoBehaviour
     }
 
     public Color defaultColor { get; set; } = Color.white;
-    public State state { get; set; } = State.Normal;
-
     public virtual void SetState(State state, bool instant)
     {
-        this.state = state;
     }
 }
 
@@ -113,17 +104,9 @@ public class UIButton : UIButtonColor
     }
 }
 
-public class UIProgressBar : UIWidgetContainer
+public class UISlider : MonoBehaviour
 {
     public float value { get; set; }
-}
-
-public class UISlider : UIProgressBar
-{
-}
-
-public class UIWidgetContainer : MonoBehaviour
-{
 }
 
 public class UIInput : MonoBehaviour

@@ -75,7 +75,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
         public bool hasReceipt { get { return receipt != null; } }
         /// <summary>When a subscription was bought, and whether it was bought as the free trial.</summary>
         internal DateTime purchaseDate;
@@ -234,7 +233,6 @@ namespace UnityEngine.Purchasing
                 }
                 string order = "GPA." + (++m_orders).ToString("0000");
                 string payload = "{\"json\":\"{\\\"orderId\\\":\\\"" + order + "\\\",\\\"productId\\\":\\\"" + productId + "\\\"}\",\"signature\":\"\"}";
-                product.transactionID = order;
                 product.receipt = new Newtonsoft.Json.Linq.JObject { ["Store"] = "GooglePlay", ["TransactionID"] = order, ["Payload"] = payload }.ToString(Newtonsoft.Json.Formatting.None);
                 if (product.definition.type != ProductType.Consumable)
                 {

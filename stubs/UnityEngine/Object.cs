@@ -61,14 +61,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = Instantiate(original);
-            GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
-            go?.transform.SetParent(parent, false);
-            return copy;
-        }
-
         public static Object Instantiate(Object original)
         {
             if (original is GameObject go)
@@ -103,21 +95,6 @@ namespace UnityEngine
                 obj.m_destroyed = true;
             }
         }
-
-        public static void Destroy(Object obj, float delay)
-        {
-            Destroy(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Destroy(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object obj)
-        {
-            // There is one scene, and it is never unloaded.
-        }
     }
 
     [Flags]
@@ -144,14 +121,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false, false)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         internal GameObject(string name, bool placeholder, bool asset)
@@ -204,20 +173,15 @@ namespace UnityEngine
             }
         }
 
-        public bool IsPlaceholder
-        {
-            get { return m_placeholder; }
-        }
-
         public void SetActive(bool value)
         {
             if (m_activeSelf == value)
             {
                 return;
             }
-            bool parentActive = transform.m_parent == null ? !m_asset && !m_destroyed : transform.m_parent.gameObject.activeInHierarchy;
+            bool wasActive = activeInHierarchy;
             m_activeSelf = value;
-            if (parentActive)
+            if (activeInHierarchy != wasActive)
             {
                 transform.NotifyActive(value);
             }
@@ -531,11 +495,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
-        {
-            get { return m_parent == null ? this : m_parent.root; }
-        }
-
         public int childCount
         {
             get { return m_children.Count; }
@@ -559,22 +518,10 @@ namespace UnityEngine
             set { m_localScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
-        }
-
         public Quaternion rotation
         {
             get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 lossyScale
@@ -644,32 +591,6 @@ namespace UnityEngine
             {
                 NotifyActive(isActive);
             }
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (m_parent != null)
-            {
-                m_parent.m_children.Remove(this);
-                m_parent.m_children.Add(this);
-            }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return m_children[index];
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.m_parent)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         /// <summary>Finds a child by a path of names. Under placeholder art a missing child is made blank.</summary>
@@ -769,13 +690,6 @@ namespace UnityEngine
         public static readonly List<GameObject> Roots = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<(float, MonoBehaviour, string)> Delayed = new List<(float, MonoBehaviour, string)>();
-
-        internal static void Clear()
-        {
-            Roots.Clear();
-            Behaviours.Clear();
-            Delayed.Clear();
-        }
 
         /// <summary>Runs one frame: every active behaviour's Start (once) and Update, then due Invoke calls.</summary>
         internal static void Tick()

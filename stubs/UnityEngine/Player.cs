@@ -14,14 +14,8 @@ namespace UnityPlayer
         /// <summary>Starts a new session with its saved data in the given folder.</summary>
         public static void Start(string dataPath)
         {
-            Scene.Clear();
-            Time.Reset();
-            PlayerPrefs.Reset();
-            Resources.Reset();
-            Debug.Exceptions.Clear();
+            System.IO.Directory.CreateDirectory(dataPath);
             Application.persistentDataPath = dataPath;
-            Application.s_network = true;
-            Application.QuitRequested = false;
         }
 
         /// <summary>What Application.internetReachability answers.</summary>
@@ -82,8 +76,7 @@ namespace UnityPlayer
             {
                 return path + " is hidden: not tapped";
             }
-            Collider collider = go.GetComponents<Collider>().FirstOrDefault();
-            if (!button.enabled || !button.isEnabled || (collider != null && !collider.enabled))
+            if (!Touchable(button))
             {
                 return path + " is disabled: not tapped";
             }
@@ -133,6 +126,12 @@ namespace UnityPlayer
             return sb.ToString();
         }
 
+        static bool Touchable(UIButton button)
+        {
+            Collider collider = button.gameObject.GetComponents<Collider>().FirstOrDefault();
+            return button.isEnabled && (collider == null || collider.enabled);
+        }
+
         static void Print(StringBuilder sb, Transform t, int depth)
         {
             GameObject go = t.gameObject;
@@ -148,9 +147,7 @@ namespace UnityPlayer
                         sb.Append(" sprite=").Append(sprite.spriteName);
                         break;
                     case UIButton button:
-                        Collider collider = go.GetComponents<Collider>().FirstOrDefault();
-                        bool on = button.enabled && button.isEnabled && (collider == null || collider.enabled);
-                        sb.Append(on ? " [button]" : " [button disabled]");
+                        sb.Append(Touchable(button) ? " [button]" : " [button disabled]");
                         break;
                     case UIInput input:
                         sb.Append(" input=\"").Append(input.value).Append('"');

@@ -16,25 +16,12 @@ namespace UnityEngine
 
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static float unscaledTime { get { return time; } }
-        public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
-
-        internal static void Reset()
-        {
-            time = 0;
-            deltaTime = 0;
-            frameCount = 0;
-            timeScale = 1f;
-        }
 
         internal static void Advance()
         {
             deltaTime = FrameLength;
             time += FrameLength;
-            frameCount++;
         }
     }
 
@@ -46,16 +33,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.Error.WriteLine(message);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.Error.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message)
@@ -91,11 +68,7 @@ namespace UnityEngine
 
         /// <summary>The folder of the saved data; the host and each test set it.</summary>
         public static string persistentDataPath { get; internal set; } = ".";
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static string version { get { return "1.0"; } }
         public static bool QuitRequested { get; internal set; }
 
         public static NetworkReachability internetReachability
@@ -144,11 +117,6 @@ namespace UnityEngine
         public static string Folder
         {
             get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
-        }
-
-        internal static void Reset()
-        {
-            s_loaded.Clear();
         }
 
         public static Object Load(string path)
@@ -227,11 +195,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Reset()
-        {
-            s_values = null;
-        }
-
         public static bool HasKey(string key)
         {
             return Values.ContainsKey(key);
@@ -282,15 +245,12 @@ namespace UnityEngine
 
         public static void Save()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
         }
     }
 
     public class Camera : Behaviour
     {
-        public static Camera main { get; set; }
-
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return position - transform.position + new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
@@ -305,23 +265,18 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
     }
 
     public class AnimationState
     {
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
         public float length { get; set; }
-        public float normalizedTime { get; set; }
-        public string name { get; set; }
     }
 
-    /// <summary>An animation with no clips: it keeps the state of what was asked.</summary>
+    /// <summary>An animation with no clips: it keeps a state per clip name that was asked for.</summary>
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
-        string m_playing;
 
         public AnimationState this[string name]
         {
@@ -330,35 +285,25 @@ namespace UnityEngine
                 AnimationState s;
                 if (!m_states.TryGetValue(name, out s))
                 {
-                    s = new AnimationState { name = name };
+                    s = new AnimationState();
                     m_states[name] = s;
                 }
                 return s;
             }
         }
 
-        public bool isPlaying { get { return m_playing != null; } }
-
-        public bool IsPlaying(string name)
-        {
-            return m_playing == name;
-        }
-
         public bool Play()
         {
-            m_playing = "";
             return true;
         }
 
         public bool Play(string name)
         {
-            m_playing = name;
             return true;
         }
 
         public void Stop()
         {
-            m_playing = null;
         }
 
         public void Rewind()
@@ -376,16 +321,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 
