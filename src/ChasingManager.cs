@@ -62,7 +62,7 @@ public class ChasingManager:BaseManager
         set
         {
             userOpenDate = value;
-            DB.SetString(Key_User_Open_Date,userOpenDate.ToString());
+            DB.SetString(Key_User_Open_Date,userOpenDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -101,7 +101,7 @@ public class ChasingManager:BaseManager
         set
         {
             lastStartDate = value;
-            DB.SetString(Key_Last_Start_Date,lastStartDate.ToString());
+            DB.SetString(Key_Last_Start_Date,lastStartDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -140,7 +140,7 @@ public class ChasingManager:BaseManager
         set
         {
             startLimitDate = value;
-            DB.SetString(Key_Start_Limit_Date,startLimitDate.ToString());
+            DB.SetString(Key_Start_Limit_Date,startLimitDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -210,7 +210,7 @@ public class ChasingManager:BaseManager
             // If no date has been stored, the default is today, so a first run loads the saved
             // fields instead of resetting them. On a first run those fields are all defaults
             // anyway.
-            LastStartDate = Convert.ToDateTime(DB.GetString(Key_Last_Start_Date,Convert.ToString(GlobalVars.TimeNow.Date)));
+            LastStartDate = Convert.ToDateTime(DB.GetString(Key_Last_Start_Date,Convert.ToString(GlobalVars.TimeNow.Date,System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
             // Progress only carries over within the same calendar day. On any other day every
             // field goes back to its start value.
             if(GlobalVars.TimeNow.Date.CompareTo(LastStartDate) == 0)
@@ -219,9 +219,13 @@ public class ChasingManager:BaseManager
                 ViewState = (ChasingViewState)DB.GetInt(Key_Chasing_View_State,0);
                 StartStageId = DB.GetInt(Key_Start_Chasing_Stage);
                 KeyGenerateTimes = DB.GetInt(Key_Key_Generate_Times);
-                StartLimitDate = Convert.ToDateTime(DB.GetString(Key_Start_Limit_Date,Convert.ToString(DateTime.MinValue)));
+                StartLimitDate = Convert.ToDateTime(DB.GetString(Key_Start_Limit_Date,Convert.ToString(DateTime.MinValue,System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
                 IsHadBox = DB.GetInt(Key_Chasing_Had_Box,0) > 0 ? true : false;
                 NewStageInChasing = DB.GetInt(Key_New_Stage_In_Chasing,0);
+                // CheckActive ran before this state was loaded: the key and pending popups are
+                // checked on it now.
+                CheckKeyActive();
+                CheckViewState();
             }
             else
             {
@@ -287,7 +291,7 @@ public class ChasingManager:BaseManager
     /// </summary>
     public void RefreshChasingData()
     {
-        LastStartDate = Convert.ToDateTime(DB.GetString(Key_Last_Start_Date,Convert.ToString(GlobalVars.TimeNow.Date)));
+        LastStartDate = Convert.ToDateTime(DB.GetString(Key_Last_Start_Date,Convert.ToString(GlobalVars.TimeNow.Date,System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
         if(GlobalVars.TimeNow.Date.CompareTo(LastStartDate) != 0)
         {
             State = ChasingState.UnStart;
@@ -312,7 +316,7 @@ public class ChasingManager:BaseManager
         // dates.
         if(DB.HasKey(Key_User_Open_Date))
         {
-            UserOpenDate = Convert.ToDateTime(DB.GetString(Key_User_Open_Date,GlobalVars.TimeNow.ToString()));
+            UserOpenDate = Convert.ToDateTime(DB.GetString(Key_User_Open_Date,GlobalVars.TimeNow.ToString(System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
         }
         else
         {
@@ -642,12 +646,18 @@ public class ChasingManager:BaseManager
             var records = opr.ReadTextTable(data, new string[]{"\t"," "});
             string[] strDateArray = records[0][0].Split('-');
             // Dates are built in the current year. A close month earlier than the open month is
-            // treated as falling in the next year, so Dec 20 to Jan 5 still works.
+            // treated as falling in the next year, so Dec 20 to Jan 5 still works; by the close
+            // month, the span began in the year before.
             config.openDate = new DateTime(GlobalVars.TimeNow.Year, Convert.ToInt32(strDateArray[0]), Convert.ToInt32(strDateArray[1]));
             string[] strDateArrayClose = records[0][1].Split('-');
             if(Convert.ToInt32(strDateArray[0]) > Convert.ToInt32(strDateArrayClose[0]))
             {
                 config.closeDate = new DateTime(GlobalVars.TimeNow.Year + 1, Convert.ToInt32(strDateArrayClose[0]), Convert.ToInt32(strDateArrayClose[1]));
+                if(GlobalVars.TimeNow.Month <= Convert.ToInt32(strDateArrayClose[0]))
+                {
+                    config.openDate = config.openDate.AddYears(-1);
+                    config.closeDate = config.closeDate.AddYears(-1);
+                }
             }
             else
             {

@@ -66,7 +66,7 @@ public class CloudMessageData:CloudObject
                 {
                     onSuccess();
                 }
-            },null,string.Empty);
+            },onError,string.Empty);
             LocalUser.Current.GameStatistics.SendHeartCount++;
             if (GameEnviroment.Instance.EnableGA)
             {
@@ -100,7 +100,7 @@ public class CloudMessageData:CloudObject
                 {
                     onSuccess();
                 }
-            },null,this.MsgData);
+            },onError,this.MsgData);
             if (GameEnviroment.Instance.EnableGA)
             {
                 GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("Social:Reduce Riddle Time Friend");

@@ -151,8 +151,8 @@ public class CollectionManager : BaseManager
         }
 
         // Players below OpenLevel never see the event. Past CloseLevel it stays on only while they
-        // still hold collected pieces.
-        if(LocalUser.Current.StageAvailableCount<OpenLevel || (LocalUser.Current.StageAvailableCount>CloseLevel && CollectCount<=0))
+        // still hold saved pieces.
+        if(LocalUser.Current.StageAvailableCount<OpenLevel || (LocalUser.Current.StageAvailableCount>CloseLevel && DB.GetInt(Key_Collect_Count)<=0))
         {
             isActive = false;
             return;

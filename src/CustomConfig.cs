@@ -158,9 +158,9 @@ public class CustomConfig
             CapsConfig.MapAreaEndPoszArray = new float[tmpStr.Length];
             for (int i = 0; i < CapsConfig.MapAreaEndPoszArray.Length; i++)
             {
-                // Convert.ToSingle uses the current culture, so the decimal separator expected
-                // depends on the device locale.
-                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(tmpStr[i]);
+                // Read in the invariant culture: the config's decimal separator is a period
+                // whatever the device locale.
+                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(tmpStr[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }

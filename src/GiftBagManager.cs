@@ -402,6 +402,7 @@ public class GiftBagManager : BaseManager
 
         var bodyStream = new byte[len];
         fs.Read(bodyStream, 0, len);
+        fs.Close();
         CurrentGift.img = tex;
         CurrentGift.img.LoadImage(bodyStream);
     }

@@ -240,10 +240,10 @@ public class UIActivityDraw : UIWindow
 
     private void StartDraw(int rewardIndex)
     {
-        // Each earlier spin lowers the acceleration by 30, capped at 300 after five spins, so
+        // Each earlier spin lowers the acceleration by 30, capped at 300 after ten spins, so
         // later spins slow down harder; the landing angle is unchanged because the phase split is
         // recomputed below.
-        if (m_drawTotalCount <= 5)
+        if (m_drawTotalCount <= 10)
         {
             a = CustomConfig.LuckyDrawAccelerate - m_drawTotalCount * 30;
         }

@@ -65,6 +65,10 @@ public class UIDevilRewards : UIWindow
             AnalyticsEvent.Custom("UI:DevilLevelReward");
         }
         m_nextLevelBtn.isEnabled = true;
+        // Each show offers its own video and counts its own totals.
+        m_hasWatchVideo = false;
+        m_goldWhenGetReward = 0;
+        m_CPWhenGetReward = 0;
         // Close stays hidden until the first reward has been granted and RefreshVideoBtn shows the
         // video offer.
         m_closeBtn.gameObject.SetActive(false);

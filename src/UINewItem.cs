@@ -208,11 +208,13 @@ public class UINewItem : UIWindow
         m_instance.m_addPetPoint = 0;
         m_instance.m_freeIndex = 0;
         m_instance.m_getItemMap.Clear();
-        if (m_callback != null)
-        {
-            m_callback();
-        }
+        // Cleared before it runs, so a callback that calls ShowItems keeps its new callback.
+        System.Action callback = m_callback;
         m_callback = null;
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     public static void ShowItems(System.Action callback)

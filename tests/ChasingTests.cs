@@ -52,14 +52,19 @@ public class ChasingTests
     }
 
     [Fact]
-    public void TheBoardShowsOnlyMondayToThursday()
+    public void TheBoardShowsOnlyMondayToThursdayWithinItsDates()
     {
         foreach ((string day, bool shown) in new[] { ("2026-12-14", true), ("2026-12-17", true), ("2026-12-18", false), ("2026-12-20", false) })
         {
             string dir = NewDir();
             Save(dir, Keys(12));
-            Assert.Equal(shown, RunHostOn(dir, day, "show UIHud").Contains("ChasingBoard"));
+            Assert.Equal(shown, RunHostOn(AppContext.BaseDirectory, dir, day, "show UIHud").Contains("ChasingBoard"));
         }
+        // Dates that run from December into January: on a Monday in January the chase is on.
+        string host = HostWith("ChasingConfig", "12-01 01-31 3 0 120 3 2 Gold:300 ItemDrawChance:1");
+        string player = NewDir();
+        Save(player, Keys(12));
+        Assert.Contains("ChasingBoard", RunHostOn(host, player, "2027-01-04", "show UIHud"));
     }
 
     [Fact]

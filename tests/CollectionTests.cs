@@ -154,5 +154,9 @@ public class CollectionTests
             LocalUser.Current.StageAvailableCount = 2;
             Assert.False(Window(Weekday(), 48));
         });
+        // Past the close stage, a player who still holds saved pieces keeps the event (on a Friday, the first day).
+        string dir = NewDir();
+        Save(dir, Keys(95, ",\"Key_Collect_Count\":30,\"Key_Last_Collect_Color\":1"));
+        Assert.Contains("CollectionBoard", RunHostOn(AppContext.BaseDirectory, dir, "2026-12-18", "show UIHud"));
     }
 }

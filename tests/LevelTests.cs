@@ -207,6 +207,18 @@ public class LevelTests
             TestGame.Run("tap UIDevilRewards/NextLevelBtn", "wait 1.5");
             Assert.Equal(150, LocalUser.Current.Coins);
             Assert.True(HeartManager.IsFreeHeart());
+            // The free video is offered once a show: watched here, it is offered again when a hard stage is next won
+            // first (the same stage, its progress put back).
+            TestGame.Run("tap UIDevilRewards/DoubleBtn", "wait 1.5");
+            Assert.True(Visible<UIRetry>());
+            TestGame.Run("tap UIRetry/NextBtn", "wait 3");
+            LocalUser.Current.StageAvailableCount = 35;
+            LocalUser.Current.FinishedStageCount = 34;
+            Random.InitState(7);
+            TestGame.Run("tap Map3D/Stage35", "tap UIStageInfo/PlayBtn");
+            Tap(17);
+            TestGame.Run("wait 7", "tap UIDevilRewards/NextLevelBtn", "wait 1.5");
+            Assert.Contains("DoubleBtn [button]", Show("UIDevilRewards"));
         });
         // Won again later, the stage is no longer a first win: the retry window comes instead.
         dir = Player(36, 0);

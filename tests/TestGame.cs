@@ -48,13 +48,13 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Runs host/ on dir as a user would on another day (day "yyyy-MM-dd", 10:00, under Debian's faketime), with
-    /// the commands on its input; gives back what it printed.
+    /// Runs host/ (built in folder) on dir as a user would on another day (day "yyyy-MM-dd", 10:00, under
+    /// Debian's faketime), with the commands on its input; gives back what it printed.
     /// </summary>
-    public static string RunHostOn(string dir, string day, params string[] commands)
+    public static string RunHostOn(string folder, string dir, string day, params string[] commands)
     {
         ProcessStartInfo start = new ProcessStartInfo("faketime") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        foreach (string arg in new[] { "-f", "@" + day + " 10:00:00", Path.Combine(AppContext.BaseDirectory, "Host"), dir })
+        foreach (string arg in new[] { "-f", "@" + day + " 10:00:00", Path.Combine(folder, "Host"), dir })
         {
             start.ArgumentList.Add(arg);
         }
@@ -68,6 +68,20 @@ public static class TestGame
             host.WaitForExit();
             return output;
         }
+    }
+
+    /// <summary>A copy of the built host/ whose text table of that name holds text; gives back its folder.</summary>
+    public static string HostWith(string table, string text)
+    {
+        string host = NewDir();
+        foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(host, Path.GetRelativePath(AppContext.BaseDirectory, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.WriteAllText(Path.Combine(host, "Resources", table + ".txt"), text);
+        return host;
     }
 
     /// <summary>Saved keys of a player whose newest stage is that one, with more keys (",\"Key\":value").</summary>
