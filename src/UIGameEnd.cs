@@ -164,8 +164,8 @@ public class UIGameEnd : UIWindow
         {
             // 文案化
             bool isPromptBox = GlobalVars.Ads.GetAdData<int>(chanceVideoId, 0, "promptBox") > 0;
-            // The hint board reference is swapped on every show, and another click handler is
-            // added each time. Whichever board is chosen stays in use for OnEndGameClicked and
+            // The hint board reference is swapped on every show, and its click handler is set
+            // (not added) each time. Whichever board is chosen stays in use for OnEndGameClicked and
             // RefreshBoard.
             if(isPromptBox)
             {
