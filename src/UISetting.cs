@@ -6,22 +6,11 @@ using UnityEngine;
 /// </summary>
 public class UISetting : UIWindow
 {
-    /// <summary>The developer panel's text fields, which its buttons read.</summary>
-    static readonly string[] DevelopInputs = { "StageTxt1", "StarNum", "StageTxt", "GoldTxt", "PetPointTxt", "HardScoreTxt", "AdSpaceTxt", "MissionTxt", "ChallengeDay" };
-
     public override void OnCreate()
     {
         base.OnCreate();
         AddChildComponentMouseClick("CloseBtn", () => BaseApplication.BaseSingleton.mCurGameState.ClosePopUpWindow());
-        AddChildComponentMouseClick("DevelopBtn", () =>
-        {
-            UIDevelopControl panel = UIWindowManager.Singleton.GetUIWindow<UIDevelopControl>();
-            foreach (string input in DevelopInputs)
-            {
-                panel.GetChildComponent<UIInput>(input);
-            }
-            LoginState.Instance.PopUpWindow(panel);
-        });
+        AddChildComponentMouseClick("DevelopBtn", () => LoginState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIDevelopControl>()));
     }
 
     public override void OnShow()
