@@ -62,7 +62,7 @@ public class CookyMapController : MapController
         // Each area change creates a new egg particle under the current 3D map and keeps only the
         // latest in m_eggParticle; it starts hidden until a stage-open effect shows it.
         GameObject eggEffect =  Resources.Load("Effects/EggEffect") as GameObject;
-        m_eggParticle = Instantiate(eggEffect) as GameObject;
+        m_eggParticle = Instantiate(eggEffect);
         m_eggParticle.transform.parent = m_map3DObj.transform;
         m_eggParticle.transform.localScale = Vector3.one;
         m_eggParticle.transform.localPosition = Vector3.zero;

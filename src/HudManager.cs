@@ -1172,10 +1172,10 @@ public class HudManager
         // begins, and callback runs only after the credit.
         Timer.AddDelayFunc(0.4f, delegate ()
         {
-            Vector3 buttonScreenPos = (Vector3) UIToolkits.GetUIObjectScreenPos(bt.transform, cam);
+            Vector3 buttonScreenPos = UIToolkits.GetUIObjectScreenPos(bt.transform, cam);
 
 
-            Vector3 petpointScreenPos = (Vector3) UIToolkits.GetUIObjectScreenPos(Instance.PetPoint.transform, cam);
+            Vector3 petpointScreenPos = UIToolkits.GetUIObjectScreenPos(Instance.PetPoint.transform, cam);
 
             // The landing point is moved 15 pixels to the right of the pet-point icon.
             petpointScreenPos.x = petpointScreenPos.x+15;

@@ -293,7 +293,7 @@ public class MapUI {
         {
             if (!GameEnviroment.Instance.OffLineMode && GameEnviroment.Instance.UseChallenge)
             {
-                UIChallengeNotice challengeNotice = UIWindowManager.Singleton.GetUIWindow<UIChallengeNotice>() as UIChallengeNotice;
+                UIChallengeNotice challengeNotice = UIWindowManager.Singleton.GetUIWindow<UIChallengeNotice>();
                 // Closing the notice returns to the stage info window.
                 challengeNotice.BackWindow = UIWindowManager.Singleton.GetUIWindow<UIStageInfo>();
                 MapPopManager.SetPopWindowInMap(challengeNotice);
