@@ -518,8 +518,7 @@ public class HudManager
         else
         {
             m_dailyRewardBoard.gameObject.SetActive(true);
-            int rewardAmount = 0;
-            collectDaliyReward = LocalUser.Current.CanGetDailyReward(out rewardAmount);
+            collectDaliyReward = LocalUser.Current.CanGetDailyReward(out _);
             if (!collectDaliyReward)
             {
                 // If no daily reward is due, the button is still marked when the stored
