@@ -362,9 +362,9 @@ public class CookyHudManager : HudManager
                 TimeSpan ts = GlobalVars.TimeUtcNow - HeartManager.GetHeartTime;
                 // Seconds left until the next heart. For example, a 1800 s interval with 1500 s
                 // elapsed leaves 300 s and shows "05:00".
-                int i = heartInterval - (int)ts.TotalSeconds;
-                int min = i / 60;
-                int sec = i % 60;
+                int secondsLeft = heartInterval - (int)ts.TotalSeconds;
+                int min = secondsLeft / 60;
+                int sec = secondsLeft % 60;
                 m_heartTime.text = string.Format("{0:D2}", min) + ":" + string.Format("{0:D2}", sec);
             }
         }

@@ -1368,11 +1368,11 @@ public class HudManager
     public float PlayFlyEffect(string spriteName, EffectSprite flyEffectCase, UISprite effectTarget, Vector2 frompos, Vector2 topos, int flyCount)
     {
         var ret = 0f;
-        var screen = BaseApplication.BaseSingleton.Width / 2;
+        var halfWidth = BaseApplication.BaseSingleton.Width / 2;
         string ItemRewardSideMove = string.Empty;
         // The side-swing animation is chosen from the screen half the effect starts in and whether
         // the target is above the start point.
-        if (frompos.x > screen)
+        if (frompos.x > halfWidth)
         {
             if (topos.y > frompos.y)
             {
