@@ -1197,7 +1197,7 @@ public class PaymentManager
 
         for (int i = 0; i < indexes.Count; i++)
         {
-            PaymentItem item = GetPaymentItemByIndex((int)indexes[i]);
+            PaymentItem item = GetPaymentItemByIndex(indexes[i]);
             if (item != null)
             {
                 tmp.Add(item);

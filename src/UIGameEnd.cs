@@ -635,7 +635,7 @@ public class UIGameEnd : UIWindow
         }
         else if (CollectionManager.Instance.tempCount > 0)
         {
-            TBlockColor color = (TBlockColor)CollectionManager.Instance.CollectColor[0];
+            TBlockColor color = CollectionManager.Instance.CollectColor[0];
             var ui = UIWindowManager.Singleton.GetUIWindow<UIGameEndConfirm>();
             if (ui != null)
             {
