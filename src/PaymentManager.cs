@@ -1163,19 +1163,19 @@ public class PaymentManager
 
     public PaymentItem GetMinOrderItem(PayIndex[] indexes)
     {
-        List<PaymentItem> tmp = new List<PaymentItem>();
+        List<PaymentItem> foundItems = new List<PaymentItem>();
 
         for(int i = 0; i < indexes.Length; i++)
         {
             PaymentItem item = GetPaymentItemByIndex((int)indexes[i]);
             if(item != null)
             {
-                tmp.Add(item);
+                foundItems.Add(item);
             }
         }
 
         PaymentItem minOrderItem = null;
-        foreach(PaymentItem item in tmp)
+        foreach(PaymentItem item in foundItems)
         {
             if(minOrderItem == null)
             {
@@ -1193,19 +1193,19 @@ public class PaymentManager
 
     public PaymentItem GetMinOrderItem(List<int> indexes)
     {
-        List<PaymentItem> tmp = new List<PaymentItem>();
+        List<PaymentItem> foundItems = new List<PaymentItem>();
 
         for (int i = 0; i < indexes.Count; i++)
         {
             PaymentItem item = GetPaymentItemByIndex(indexes[i]);
             if (item != null)
             {
-                tmp.Add(item);
+                foundItems.Add(item);
             }
         }
 
         PaymentItem minOrderItem = null;
-        foreach (PaymentItem item in tmp)
+        foreach (PaymentItem item in foundItems)
         {
             if (minOrderItem == null)
             {
