@@ -131,7 +131,7 @@ public class UIActivityDraw : UIWindow
             {
                 bg.spriteName = i % 2 == 0 ? "ActivityFan1" : "ActivityFan2";
             }
-            Transform trans = itemTrans.Find(("Item"));
+            Transform trans = itemTrans.Find("Item");
             if (i < rewardDatas.Count)
             {
                 trans.gameObject.SetActive(true);
@@ -348,7 +348,7 @@ public class UIActivityDraw : UIWindow
         m_rewardTrans.gameObject.SetActive(true);
 
         m_randReward = ActivityManager.Singleton.GetLuckyDrawRewardData()[m_rewardIndex];
-        Transform itemTrans = m_rewardTrans.Find(("Item"));
+        Transform itemTrans = m_rewardTrans.Find("Item");
         RefreshItem(itemTrans, m_randReward);
 
         m_bgAnim["lucklightcelebrate"].time = 0;
@@ -426,7 +426,7 @@ public class UIActivityDraw : UIWindow
                 }
             }
         }
-        HudManager.Instance.PlayFlyRewards(rewards, m_rewardTrans.Find(("Item/Icon")), () =>
+        HudManager.Instance.PlayFlyRewards(rewards, m_rewardTrans.Find("Item/Icon"), () =>
         {
             m_getBtn.isEnabled = true;
             m_sellBtn.isEnabled = true;
@@ -474,7 +474,7 @@ public class UIActivityDraw : UIWindow
             GA_Wrapper.AddResourceEvent(GAResourceFlowType.Source, "Coins", m_randReward.sellPrice, "Gamb", "SellGambItem", null);
         }
         TDGAVirtualCurrency.OnReward(m_randReward.sellPrice, "GambSell");
-        HudManager.Instance.PlayFlyRewards(rewards, m_rewardTrans.Find(("Item/Icon")), () =>
+        HudManager.Instance.PlayFlyRewards(rewards, m_rewardTrans.Find("Item/Icon"), () =>
         {
             m_getBtn.isEnabled = true;
             m_sellBtn.isEnabled = true;
