@@ -110,7 +110,7 @@ public class UIActivityDraw : UIWindow
             Transform itemTrans = fan;
             if (i != 0)
             {
-                GameObject itemObj = (GameObject)Instantiate(fan.gameObject);
+                GameObject itemObj = Instantiate(fan.gameObject);
                 itemObj.transform.parent = fan.parent;
                 itemObj.transform.localPosition = Vector3.zero;
                 itemObj.transform.localScale = Vector3.one;
