@@ -573,18 +573,18 @@ public class CloudChallengeMonthData
     {
         m_data = data;
         // Reputation is read without a Has check, so the record must contain it.
-        Reputation = ((object)data["Reputation"]).ToInt();
+        Reputation = data["Reputation"].ToInt();
         if(data.Has("UserName"))
         {
-            UserName = ((object)data["UserName"]).ToString();
+            UserName = data["UserName"].ToString();
         }
         if(data.Has("Head"))
         {
-            Head = ((object)data["Head"]).ToString();
+            Head = data["Head"].ToString();
         }
         if(data.Has("UserId"))
         {
-            UserId = ((object)data["UserId"]).ToString();
+            UserId = data["UserId"].ToString();
         }
     }
 
