@@ -160,15 +160,15 @@ public class CollectionManager : BaseManager
 
         // DayOfWeek is remapped so Sunday becomes 7, giving Monday=1 through Sunday=7 to match the
         // configured OpenDayOfWeek.
-        int d = GlobalVars.TimeNow.DayOfWeek.ToInt();
-        if (d == 0)
-            d = 7;
+        int weekDay = GlobalVars.TimeNow.DayOfWeek.ToInt();
+        if (weekDay == 0)
+            weekDay = 7;
         // activeTime is the midnight of the most recent open day, never in the future. Example:
         // open day 5 on day 2 gives 5-2-7 = -4 days, so last week's day 5.
-        if(d>=OpenDayOfWeek)
-            activeTime = GlobalVars.TimeNow.Date.AddDays(OpenDayOfWeek - d);
+        if(weekDay>=OpenDayOfWeek)
+            activeTime = GlobalVars.TimeNow.Date.AddDays(OpenDayOfWeek - weekDay);
         else
-           activeTime = GlobalVars.TimeNow.Date.AddDays(OpenDayOfWeek - d-7);
+           activeTime = GlobalVars.TimeNow.Date.AddDays(OpenDayOfWeek - weekDay-7);
 
         System.TimeSpan countDown = GlobalVars.TimeNow - activeTime;
         // The window runs for Duration hours after activeTime. Both bounds are exclusive, so the
