@@ -143,8 +143,7 @@ public class MapPopManager
         }
         else
         {
-            int totalDays = 0;
-            bool day = LocalUser.Current.CanGetDailyReward(out totalDays);
+            bool day = LocalUser.Current.CanGetDailyReward(out _);
             if (day)
             {
                 if (GameEnviroment.Instance.EnableGA)
@@ -209,10 +208,9 @@ public class MapPopManager
         {
             if (LocalUser.Current.StageAvailableCount > 1)
             {
-                int totalDays = 0;
                 // When a daily reward is claimable (past its open stage), the gift offer is skipped
                 // so the two do not compete.
-                if (GameEnviroment.Instance.OpenGift && !(LocalUser.Current.StageAvailableCount >= CapsConfig.Instance.OpenDailyRewardsStageNum && LocalUser.Current.CanGetDailyReward(out totalDays)))
+                if (GameEnviroment.Instance.OpenGift && !(LocalUser.Current.StageAvailableCount >= CapsConfig.Instance.OpenDailyRewardsStageNum && LocalUser.Current.CanGetDailyReward(out _)))
                 {
                     GiftBagManager.Instance.PopGift(popPos, () =>
                     {

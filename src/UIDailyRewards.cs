@@ -34,8 +34,7 @@ public class UIDailyRewards : UIWindow
 
         AddChildComponentMouseClick("OKBtn", () =>
         {
-            int uselessInt = 0;
-            bool canGetThisDay = LocalUser.Current.CanGetDailyReward(out uselessInt);
+            bool canGetThisDay = LocalUser.Current.CanGetDailyReward(out _);
             if (canGetThisDay)
             {
                 m_okBtn.isEnabled = false;

@@ -351,10 +351,9 @@ public class UIMission : UIWindow {
             }
             else
             {
-                int stagenum = 0;
                 // No riddle and no jump target means OK just closes the window, so the label says
                 // OK and the button animation stops.
-                if (!MissionManager.Instance.CurrentIsRiddleMission() && MissionManager.Instance.GetCurMissionJumpTo(out stagenum) == MissionManager.MissionJumpTo.None)
+                if (!MissionManager.Instance.CurrentIsRiddleMission() && MissionManager.Instance.GetCurMissionJumpTo(out _) == MissionManager.MissionJumpTo.None)
                 {
                     okLabel.text = Localization.Get("UIMissionOKBtn");
                     m_okBtn.GetComponent<Animation>().enabled = false;
