@@ -126,41 +126,41 @@ public class CustomConfig
 
     public static void InitBuildConfig(ConfigOperator config)
     {
-        string tmp = config.GetStringValue("CoinBase");
+        string coinBaseStr = config.GetStringValue("CoinBase");
         // A missing or empty key leaves the array as it was, which is null before the first load.
-        if (!string.IsNullOrEmpty(tmp))
+        if (!string.IsNullOrEmpty(coinBaseStr))
         {
             // Comma-separated values map by position, e.g. "10,20,30" becomes {10, 20, 30};
             // nothing is trimmed or skipped.
-            string[] tmpStr = tmp.Split(',');
-            CoinBase = new int[tmpStr.Length];
+            string[] values = coinBaseStr.Split(',');
+            CoinBase = new int[values.Length];
             for (int i = 0; i < CoinBase.Length; i++)
             {
-                CoinBase[i] = TypeExtend.ToInt(tmpStr[i]);
+                CoinBase[i] = TypeExtend.ToInt(values[i]);
             }
         }
 
-        string tmp2 = config.GetStringValue("CoinExtra");
-        if (!string.IsNullOrEmpty(tmp2))
+        string coinExtraStr = config.GetStringValue("CoinExtra");
+        if (!string.IsNullOrEmpty(coinExtraStr))
         {
-            string[] tmpStr = tmp2.Split(',');
-            CoinExtra = new int[tmpStr.Length];
+            string[] values = coinExtraStr.Split(',');
+            CoinExtra = new int[values.Length];
             for (int i = 0; i < CoinExtra.Length; i++)
             {
-                CoinExtra[i] = TypeExtend.ToInt(tmpStr[i]);
+                CoinExtra[i] = TypeExtend.ToInt(values[i]);
             }
         }
 
-        string tmp3 = config.GetStringValue("MapAreaEndPosZ");
-        if (!string.IsNullOrEmpty(tmp3))
+        string endPosZStr = config.GetStringValue("MapAreaEndPosZ");
+        if (!string.IsNullOrEmpty(endPosZStr))
         {
-            string[] tmpStr = tmp3.Split(',');
-            CapsConfig.MapAreaEndPoszArray = new float[tmpStr.Length];
+            string[] values = endPosZStr.Split(',');
+            CapsConfig.MapAreaEndPoszArray = new float[values.Length];
             for (int i = 0; i < CapsConfig.MapAreaEndPoszArray.Length; i++)
             {
                 // Read in the invariant culture: the config's decimal separator is a period
                 // whatever the device locale.
-                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(tmpStr[i], System.Globalization.CultureInfo.InvariantCulture);
+                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(values[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }

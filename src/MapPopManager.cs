@@ -143,8 +143,8 @@ public class MapPopManager
         }
         else
         {
-            bool day = LocalUser.Current.CanGetDailyReward(out _);
-            if (day)
+            bool canGetThisDay = LocalUser.Current.CanGetDailyReward(out _);
+            if (canGetThisDay)
             {
                 if (GameEnviroment.Instance.EnableGA)
                 {
@@ -176,12 +176,12 @@ public class MapPopManager
 
                     SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UIDailyRewards>(), 3);
                 }
-                // Returns false here even when the ad-driven window was queued, since day is false
-                // on this branch.
-                return day;
+                // Returns false here even when the ad-driven window was queued, since
+                // canGetThisDay is false on this branch.
+                return canGetThisDay;
             }
 
-            return day;
+            return canGetThisDay;
         }
     }
     #endregion

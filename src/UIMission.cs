@@ -223,46 +223,45 @@ public class UIMission : UIWindow {
         {
             rate = 2;
         }
-        foreach (GameRewards.RewardValue reward1 in reward.Items)
+        foreach (GameRewards.RewardValue rewardValue in reward.Items)
         {
-            var v = reward1;
-            if (reward1.Type == GameRewardType.Gold)
+            if (rewardValue.Type == GameRewardType.Gold)
             {
-                this.m_goldWhenGetReward += v.Value * rate;
+                this.m_goldWhenGetReward += rewardValue.Value * rate;
                 // The source tag is set before AddCoins, so the coin gain is tagged "Mission".
                 PaymentManager.CoinsEvent = "Mission";
-                PaymentManager.GetInstance().AddCoins(v.Value * rate, true);
-                UINewItem.AppendGold(v.Value * rate);
+                PaymentManager.GetInstance().AddCoins(rewardValue.Value * rate, true);
+                UINewItem.AppendGold(rewardValue.Value * rate);
                 if (GameEnviroment.Instance.EnableGA)
                 {
-                    GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Coins", v.Value * rate, "Mission", "Mission" + MissionManager.Instance.GetCurMissionID(), null);
+                    GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Coins", rewardValue.Value * rate, "Mission", "Mission" + MissionManager.Instance.GetCurMissionID(), null);
                 }
-                TDGAVirtualCurrency.OnReward(v.Value * rate, "Mission");
+                TDGAVirtualCurrency.OnReward(rewardValue.Value * rate, "Mission");
 
             }
-            else if (reward1.Type == GameRewardType.PetPoint)
+            else if (rewardValue.Type == GameRewardType.PetPoint)
             {
               
-                this.m_CPWhenGetReward += v.Value * rate;
-                PetManager.Singleton.AddPetPoint(v.Value * rate);
-                UINewItem.AppendPetPoint(v.Value * rate);
+                this.m_CPWhenGetReward += rewardValue.Value * rate;
+                PetManager.Singleton.AddPetPoint(rewardValue.Value * rate);
+                UINewItem.AppendPetPoint(rewardValue.Value * rate);
                 if (GameEnviroment.Instance.EnableGA)
                 {
-                    GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "PetPoint", v.Value * rate, "Mission", "Mission" + MissionManager.Instance.GetCurMissionID(), null);
+                    GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "PetPoint", rewardValue.Value * rate, "Mission", "Mission" + MissionManager.Instance.GetCurMissionID(), null);
                 }
 
             }
-            else if(reward1.Type == GameRewardType.Item)
+            else if(rewardValue.Type == GameRewardType.Item)
             {
                 if (GameEnviroment.Instance.EnableGA)
                 {
                     // The analytics resource name is the item id with underscores removed.
-                    GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, v.ItemId.ToString().Replace("_",string.Empty), v.Value * rate, "Mission", "Mission" + MissionManager.Instance.GetCurMissionID(), null);
+                    GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, rewardValue.ItemId.ToString().Replace("_",string.Empty), rewardValue.Value * rate, "Mission", "Mission" + MissionManager.Instance.GetCurMissionID(), null);
                 }
                 // The item source tag is set before AddItem for the same reason.
                 GameUserItemManager.ItemEvent = "Mission";
-                GameUserItemManager.Instance.AddItem(v.ItemId, v.Value * rate, v.TimeLimit);
-                UINewItem.AppendItem(v.ItemId, v.Value * rate, v.TimeLimit);
+                GameUserItemManager.Instance.AddItem(rewardValue.ItemId, rewardValue.Value * rate, rewardValue.TimeLimit);
+                UINewItem.AppendItem(rewardValue.ItemId, rewardValue.Value * rate, rewardValue.TimeLimit);
             }
 
         }

@@ -163,7 +163,7 @@ public class UINewItem : UIWindow
 
         UISprite sprite = m_instance.m_items[m_instance.m_itemIndexMap[item]].GetComponent<UISprite>();
         UILabel buff = UIToolkits.FindComponent<UILabel>(sprite.transform, "BuffTime");
-        UILabel num1 = UIToolkits.FindComponent<UILabel>(sprite.transform, "ItemNum");
+        UILabel numLabel = UIToolkits.FindComponent<UILabel>(sprite.transform, "ItemNum");
         if (buff != null)
         {
             buff.gameObject.SetActive(false);
@@ -190,7 +190,7 @@ public class UINewItem : UIWindow
             sprite.spriteName = item.ToString();
         }
 
-        num1.text = "x" + m_instance.m_getItemMap[item] + unit;
+        numLabel.text = "x" + m_instance.m_getItemMap[item] + unit;
 
     }
 
