@@ -96,7 +96,7 @@ public class MapPopManager
 
                 if (hasNew)
                 {
-                    UINewVersion newVersionWindow = UIWindowManager.Singleton.GetUIWindow<UINewVersion>() as UINewVersion;
+                    UINewVersion newVersionWindow = UIWindowManager.Singleton.GetUIWindow<UINewVersion>();
                     newVersionWindow.SetNewVersion(newVersionNumber, curVersion);
                     // Slot 0 gives the version prompt the highest priority in the queue.
                     SetPopWindowInMap(newVersionWindow, 0);
@@ -122,7 +122,7 @@ public class MapPopManager
             // Only queued when at least one notice is unread.
             if (CloudStore.Instance.LocalNotice.Count(p => !p.IsRead) > 0)
             {
-                UIServerNotice serverNoticeWindow = UIWindowManager.Singleton.CreateWindow<UIServerNotice>() as UIServerNotice;
+                UIServerNotice serverNoticeWindow = UIWindowManager.Singleton.CreateWindow<UIServerNotice>();
                 SetPopWindowInMap(serverNoticeWindow, 2);
             }
         }

@@ -153,7 +153,7 @@ public class UIDevelopControl : UIWindow
 
             // Hard score is held as an int in memory but persisted as a float.
             LocalUser.Current.HardScore = input.value.ToInt();
-            DB.SetFloat("HardScore", (float)LocalUser.Current.HardScore);
+            DB.SetFloat("HardScore", LocalUser.Current.HardScore);
             input.value = string.Empty;
         });
         AddChildComponentMouseClick("OKBtn6", () =>
