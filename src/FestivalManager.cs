@@ -211,7 +211,7 @@ public class FestivalManager : BaseManager
             // not treated as spanning the year.
             if (Convert.ToInt32(time0[0]) > Convert.ToInt32(time1[0]))
             {
-                activity.endDate = new DateTime((GlobalVars.TimeNow.Year + 1), Convert.ToInt32(time1[0]), Convert.ToInt32(time1[1]));
+                activity.endDate = new DateTime(GlobalVars.TimeNow.Year + 1, Convert.ToInt32(time1[0]), Convert.ToInt32(time1[1]));
             }
             else
             {

@@ -316,11 +316,11 @@ public class UIMission : UIWindow {
             // previous position.
             if (m_missionRewards.Items.Count == 1)
             {
-                (GetChildComponent<Transform>("RewardTrans")).LocalPositionX(123);
+                GetChildComponent<Transform>("RewardTrans").LocalPositionX(123);
             }
             else if (m_missionRewards.Items.Count == 2)
             {
-                (GetChildComponent<Transform>("RewardTrans")).LocalPositionX(0);
+                GetChildComponent<Transform>("RewardTrans").LocalPositionX(0);
             }
 
             UILabel progress = GetChildComponent<UILabel>("ProgressLabel");
