@@ -113,13 +113,13 @@ public class UIDevelopControl : UIWindow
             }
             // Each map area holds 40 stages, and integer division drops a partial last area. For
             // example, area 3 gives map index 2 and moves to stage 81.
-            int areaCount = CapsConfig.TotalStageCount / 40;
+            int areaCount = CapsConfig.TotalStageCount / CapsConfig.StagesPerArea;
             if (areaCount < area)
             {
                 area = areaCount;
             }
             MapController.Instance.ChangeMapArea(area - 1, true);
-            MapController.Instance.MoveToStage((area - 1) * 40 + 1);
+            MapController.Instance.MoveToStage((area - 1) * CapsConfig.StagesPerArea + 1);
         });
         AddChildComponentMouseClick("OKBtn2", () =>
         {
