@@ -3,7 +3,7 @@ using Xunit;
 using static EventsGame;
 using static TestGame;
 
-/// <summary>The chasing event (issue 14): Monday to Thursday from stage 3 to 90; the table puts the chest 3 stages
+/// <summary>The chasing event: Monday to Thursday from stage 3 to 90; the table puts the chest 3 stages
 /// after the start and the key 2 after the chest, and a key lasts 120 minutes. Players here met the event today.</summary>
 public class ChasingTests
 {

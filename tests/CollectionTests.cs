@@ -3,7 +3,7 @@ using Xunit;
 using static EventsGame;
 using static TestGame;
 
-/// <summary>The weekly collection event (issue 13): the table opens it Friday for 72 hours from stage 3; tiers of
+/// <summary>The weekly collection event: the table opens it Friday for 72 hours from stage 3; tiers of
 /// 20, 50 and 100 pieces. The loaded row's window can be moved, so that a test runs on any day.</summary>
 public class CollectionTests
 {

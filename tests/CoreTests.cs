@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3: the rules of the player data, items, hearts and tables that the jobs rest on.</summary>
+/// <summary>The rules of the player data, items, hearts and tables that the jobs rest on.</summary>
 public class CoreTests
 {
     [Fact]

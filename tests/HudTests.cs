@@ -4,7 +4,7 @@ using UnityPlayer;
 using Xunit;
 using static TestGame;
 
-/// <summary>Issue 5: the HUD's counters, boards, menu and buttons, as a player taps them.</summary>
+/// <summary>The HUD's counters, boards, menu and buttons, as a player taps them.</summary>
 public class HudTests
 {
     const string Advanced = "{\"StageAvailableCount\": 30, \"FinishedStageCount\": 29, \"StageStars\": \"3,3,2\", \"HasOpenChallenge\": 1}";

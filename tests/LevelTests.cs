@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-/// <summary>Playing a stage from the map and its end (issue 6). The board's colours come from a seeded Random.</summary>
+/// <summary>Playing a stage from the map and its end. The board's colours come from a seeded Random.</summary>
 public class LevelTests
 {
     /// <summary>A player whose newest stage is available, with coins and more saved keys.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 using static EventsGame;
 using static TestGame;
 
-/// <summary>The piggy bank (issue 11). Tiers from Config: Free opens at stage 4, 20 coins a star, 150 to open, 600 full;
+/// <summary>The piggy bank. Tiers from Config: Free opens at stage 4, 20 coins a star, 150 to open, 600 full;
 /// Level1 opens at 10, 600 to open, 2000 full, $5.99; each full bank lasts 3 days.</summary>
 public class PiggyTests
 {
