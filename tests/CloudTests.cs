@@ -44,7 +44,7 @@ public class CloudTests
         JArray inbox = (JArray)(buckets["GameData"] ?? (buckets["GameData"] = new JArray()));
         foreach (var message in messages)
         {
-            inbox.Add(new JObject { ["_id"] = Guid.NewGuid().ToString("N"), ["DataType"] = 0, ["Value1"] = (int)message.type, ["Value2"] = message.data, ["Value4"] = "friend1" });
+            inbox.Add(new JObject { ["_id"] = Guid.NewGuid().ToString("N"), ["DataType"] = (int)KiiCloudDataType.GameMsg, ["Value1"] = (int)message.type, ["Value2"] = message.data, ["Value4"] = "friend1" });
         }
         File.WriteAllText(Path.Combine(dir, "KiiCloud.json"), server.ToString());
     }

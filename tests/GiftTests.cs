@@ -168,7 +168,7 @@ public class GiftTests
 
     static CloudGiftBag Offer()
     {
-        return new CloudGiftBag { Id = 5, PopPosition = 2, Active = true, PayCount = -1, HeartCount = -1, Duration = 24, PopMaxcount = 9, Rewards = new GameRewards() };
+        return new CloudGiftBag { Id = 5, PopPosition = (int)GiftBagManager.PopPos.GameToMap, Active = true, PayCount = -1, HeartCount = -1, Duration = 24, PopMaxcount = 9, Rewards = new GameRewards() };
     }
 
     [Fact]
