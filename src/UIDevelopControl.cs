@@ -151,7 +151,7 @@ public class UIDevelopControl : UIWindow
                 return;
             }
 
-            // Hard score is held as an int in memory but persisted as a float.
+            // The hard score is typed as a whole number and saved as a float.
             LocalUser.Current.HardScore = input.value.ToInt();
             DB.SetFloat("HardScore", LocalUser.Current.HardScore);
             input.value = string.Empty;
