@@ -22,7 +22,6 @@ public class UIWindowManager
     public static UIWindowManager Singleton;
 
     Dictionary<string, UIWindow> m_windows = new Dictionary<string, UIWindow>();
-    HashSet<string> m_laidOut = new HashSet<string>();
     Dictionary<UIWindow.WindowCamera, Camera> m_cameras = new Dictionary<UIWindow.WindowCamera, Camera>();
 
     public UIWindowManager()
@@ -58,9 +57,9 @@ public class UIWindowManager
         }
         T window = new T();
         GameObject prefab = Resources.Load("UI/" + name) as GameObject;
-        if (!m_laidOut.Contains(name))
+        // The prefab's art is laid out once, before its first copy.
+        if (!m_windows.ContainsKey(name))
         {
-            m_laidOut.Add(name);
             SceneLayout.Load(prefab.transform, name);
         }
         window.mUIObject = UnityEngine.Object.Instantiate(prefab);
