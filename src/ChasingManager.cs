@@ -62,7 +62,7 @@ public class ChasingManager:BaseManager
         set
         {
             userOpenDate = value;
-            DB.SetString(Key_User_Open_Date,userOpenDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            DB.SetDateTime(Key_User_Open_Date,userOpenDate);
         }
     }
 
@@ -101,7 +101,7 @@ public class ChasingManager:BaseManager
         set
         {
             lastStartDate = value;
-            DB.SetString(Key_Last_Start_Date,lastStartDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            DB.SetDateTime(Key_Last_Start_Date,lastStartDate);
         }
     }
 
@@ -140,7 +140,7 @@ public class ChasingManager:BaseManager
         set
         {
             startLimitDate = value;
-            DB.SetString(Key_Start_Limit_Date,startLimitDate.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            DB.SetDateTime(Key_Start_Limit_Date,startLimitDate);
         }
     }
 
@@ -210,7 +210,7 @@ public class ChasingManager:BaseManager
             // If no date has been stored, the default is today, so a first run loads the saved
             // fields instead of resetting them. On a first run those fields are all defaults
             // anyway.
-            LastStartDate = Convert.ToDateTime(DB.GetString(Key_Last_Start_Date,Convert.ToString(GlobalVars.TimeNow.Date,System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
+            LastStartDate = DB.GetDateTime(Key_Last_Start_Date,GlobalVars.TimeNow.Date);
             // Progress only carries over within the same calendar day. On any other day every
             // field goes back to its start value.
             if(GlobalVars.TimeNow.Date.CompareTo(LastStartDate) == 0)
@@ -219,7 +219,7 @@ public class ChasingManager:BaseManager
                 ViewState = (ChasingViewState)DB.GetInt(Key_Chasing_View_State,0);
                 StartStageId = DB.GetInt(Key_Start_Chasing_Stage);
                 KeyGenerateTimes = DB.GetInt(Key_Key_Generate_Times);
-                StartLimitDate = Convert.ToDateTime(DB.GetString(Key_Start_Limit_Date,Convert.ToString(DateTime.MinValue,System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
+                StartLimitDate = DB.GetDateTime(Key_Start_Limit_Date,DateTime.MinValue);
                 IsHadBox = DB.GetInt(Key_Chasing_Had_Box,0) > 0 ? true : false;
                 NewStageInChasing = DB.GetInt(Key_New_Stage_In_Chasing,0);
                 // CheckActive ran before this state was loaded: the key and pending popups are
@@ -291,7 +291,7 @@ public class ChasingManager:BaseManager
     /// </summary>
     public void RefreshChasingData()
     {
-        LastStartDate = Convert.ToDateTime(DB.GetString(Key_Last_Start_Date,Convert.ToString(GlobalVars.TimeNow.Date,System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
+        LastStartDate = DB.GetDateTime(Key_Last_Start_Date,GlobalVars.TimeNow.Date);
         if(GlobalVars.TimeNow.Date.CompareTo(LastStartDate) != 0)
         {
             State = ChasingState.UnStart;
@@ -316,7 +316,7 @@ public class ChasingManager:BaseManager
         // dates.
         if(DB.HasKey(Key_User_Open_Date))
         {
-            UserOpenDate = Convert.ToDateTime(DB.GetString(Key_User_Open_Date,GlobalVars.TimeNow.ToString(System.Globalization.CultureInfo.InvariantCulture)),System.Globalization.CultureInfo.InvariantCulture);
+            UserOpenDate = DB.GetDateTime(Key_User_Open_Date,GlobalVars.TimeNow);
         }
         else
         {

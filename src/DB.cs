@@ -1,10 +1,11 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The game's saved data, kept in PlayerPrefs. A missing key reads as the given default (0 for ints).
-/// Longs and int arrays are kept as text.
+/// Longs, dates and int arrays are kept as text.
 /// </summary>
 public static class DB
 {
@@ -52,6 +53,17 @@ public static class DB
     public static void SetString(string key, string value)
     {
         PlayerPrefs.SetString(key, value);
+    }
+
+    /// <summary>A date saved as text in the invariant culture, so that a change of the device's language keeps it readable.</summary>
+    public static DateTime GetDateTime(string key, DateTime defaultValue)
+    {
+        return Convert.ToDateTime(PlayerPrefs.GetString(key, Convert.ToString(defaultValue, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
+    }
+
+    public static void SetDateTime(string key, DateTime value)
+    {
+        PlayerPrefs.SetString(key, Convert.ToString(value, CultureInfo.InvariantCulture));
     }
 
     /// <summary>An int array saved as comma-separated text; a missing key gives an empty array.</summary>

@@ -34,7 +34,7 @@ public class FestivalEnergy
         this.energyPrice = energyPrice;
         // With no saved value, the free-energy time falls back to DateTime.MinValue, so the first
         // free bonus is available at once.
-        LastFreeEnergyTime = Convert.ToDateTime(DB.GetString(Key_Get_Free_Energy_Time + festivalName, Convert.ToString(DateTime.MinValue, System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
+        LastFreeEnergyTime = DB.GetDateTime(Key_Get_Free_Energy_Time + festivalName, DateTime.MinValue);
         LoadEnergy();
     }
 
@@ -60,7 +60,7 @@ public class FestivalEnergy
         set
         {
             lastChangeTime = value;
-            DB.SetString(Key_Energy_Change_Time + festivalName, Convert.ToString(lastChangeTime, System.Globalization.CultureInfo.InvariantCulture));
+            DB.SetDateTime(Key_Energy_Change_Time + festivalName, lastChangeTime);
         }
     }
 
@@ -73,7 +73,7 @@ public class FestivalEnergy
         set
         {
             lastFreeEnergyTime = value;
-            DB.SetString(Key_Get_Free_Energy_Time + festivalName, Convert.ToString(LastFreeEnergyTime, System.Globalization.CultureInfo.InvariantCulture));
+            DB.SetDateTime(Key_Get_Free_Energy_Time + festivalName, LastFreeEnergyTime);
         }
     }
 
@@ -122,7 +122,7 @@ public class FestivalEnergy
             {
                 EnergyCount = maxEnergyCount;
             }
-            LastChangeTime = Convert.ToDateTime(DB.GetString(Key_Energy_Change_Time + festivalName, Convert.ToString(GlobalVars.TimeUtcNow, System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
+            LastChangeTime = DB.GetDateTime(Key_Energy_Change_Time + festivalName, GlobalVars.TimeUtcNow);
         }
         else
         {

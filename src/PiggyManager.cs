@@ -70,7 +70,7 @@ public class PiggyManager : BaseManager
         {
             openTime = value;
             // Stored as text; see the parsing note where it is read back.
-            DB.SetString(KEY_PIGGY_OPEN_TIME, Convert.ToString(openTime, System.Globalization.CultureInfo.InvariantCulture));
+            DB.SetDateTime(KEY_PIGGY_OPEN_TIME, openTime);
         }
     }
 
@@ -224,9 +224,9 @@ public class PiggyManager : BaseManager
             if (IsPiggyFull())
             {
                 // The stored value is written by OpenTime's setter with Convert.ToString and read
-                // back with Convert.ToDateTime, both in the invariant culture, so a change of the
-                // device's language keeps it readable.
-                OpenTime = Convert.ToDateTime(DB.GetString(KEY_PIGGY_OPEN_TIME, Convert.ToString(DateTime.MinValue, System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
+                // back with Convert.ToDateTime (DB's dates), both in the invariant culture, so a
+                // change of the device's language keeps it readable.
+                OpenTime = DB.GetDateTime(KEY_PIGGY_OPEN_TIME, DateTime.MinValue);
                 // DateTime.MinValue is the sentinel for "no stored open time"; the first load that
                 // finds the bank full starts the countdown from now.
                 if (OpenTime == DateTime.MinValue)
@@ -659,7 +659,7 @@ public class PiggyManager : BaseManager
         {
             // Reading through the OpenTime setter writes the parsed value straight back to
             // storage.
-            OpenTime = Convert.ToDateTime(DB.GetString(KEY_PIGGY_OPEN_TIME, Convert.ToString(DateTime.MinValue, System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
+            OpenTime = DB.GetDateTime(KEY_PIGGY_OPEN_TIME, DateTime.MinValue);
             if (OpenTime == DateTime.MinValue)
             {
                 ThisLevelCanOpen = true;
